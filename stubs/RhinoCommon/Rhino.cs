@@ -1,0 +1,230 @@
+// A plain stand-in for the host program Rhino (not Rhino itself): only the members TalreRen calls,
+// in Rhino's own namespaces, and the host's start. Geometry types come from the Rhino3dm package.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Rhino.Commands;
+using Rhino.DocObjects;
+using Rhino.DocObjects.Tables;
+using Rhino.Geometry;
+using Rhino.Input;
+
+namespace Rhino
+{
+    public static class RhinoApp
+    {
+        public static void WriteLine(string message) { Console.WriteLine(message); }
+        // Each prompt reads the next line of standard input and echoes it; null is end of input.
+        internal static string Ask(string prompt) { string s = Console.In.ReadLine()?.Trim(); Console.WriteLine(prompt + ": " + (s ?? "(cancel)")); return s; }
+    }
+
+    public class RhinoDoc
+    {
+        public static RhinoDoc ActiveDoc { get; set; } = new RhinoDoc();
+        public RhinoDoc() { Objects = new ObjectTable(this); Layers.Add(new Layer { Name = "Default" }); }
+        public ObjectTable Objects { get; }
+        public LayerTable Layers { get; } = new LayerTable();
+        public MaterialTable Materials { get; } = new MaterialTable();
+        public Display.ViewTable Views { get; } = new Display.ViewTable();
+    }
+
+    /// <summary>The host's start: loads the plug-in named on the command line and reads standard input as Rhino's command line.</summary>
+    static class Host
+    {
+        static void Main(string[] args)
+        {
+            var cmds = new Dictionary<string, Command>(StringComparer.OrdinalIgnoreCase);
+            var types = Assembly.LoadFrom(args[0]).GetTypes().Concat(new[] { typeof(PolylineCommand), typeof(DeleteCommand) });
+            foreach (Type t in types.Where(t => !t.IsAbstract))
+                if (typeof(PlugIns.PlugIn).IsAssignableFrom(t)) Activator.CreateInstance(t);
+                else if (typeof(Command).IsAssignableFrom(t)) { var c = (Command)Activator.CreateInstance(t, true); cmds[c.EnglishName] = c; }
+            Console.WriteLine("Commands: " + string.Join(" ", cmds.Keys));
+            for (string s; (s = Console.In.ReadLine()) != null;)
+            {
+                if ((s = s.Trim()) == "") continue;
+                Console.WriteLine("Command: " + s);
+                Console.WriteLine(cmds.TryGetValue(s, out Command c) ? s + ": " + c.Run(RhinoDoc.ActiveDoc) : "Unknown command: " + s);
+            }
+        }
+    }
+
+    class PolylineCommand : Command
+    {
+        public override string EnglishName => "Polyline";
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+            var pts = new List<Point3d>();
+            while (RhinoGet.GetPoint("Point", pts.Count > 1, out Point3d p) == Result.Success) pts.Add(p);
+            if (pts.Count < 2) return Result.Cancel;
+            doc.Objects.Add(new PolylineCurve(pts), null);
+            return Result.Success;
+        }
+    }
+
+    class DeleteCommand : Command
+    {
+        public override string EnglishName => "Delete";
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+            if (RhinoGet.GetMultipleObjects("Objects to delete", false, ObjectType.AnyObject, out ObjRef[] refs) != Result.Success) return Result.Cancel;
+            foreach (ObjRef r in refs) doc.Objects.Delete(r.ObjectId, true);
+            return Result.Success;
+        }
+    }
+}
+
+namespace Rhino.Display { public class ViewTable { public void Redraw() { } } }
+namespace Rhino.PlugIns { public abstract class PlugIn { } }
+namespace Rhino.UI { public static class Dialogs { public static void ShowMessage(string message, string title) { Console.WriteLine(title + ": " + message); } } }
+
+namespace Rhino.Commands
+{
+    public enum Result { Success, Cancel, Nothing, Failure }
+    public enum RunMode { Interactive, Scripted }
+    public abstract class Command
+    {
+        public abstract string EnglishName { get; }
+        protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
+        internal Result Run(RhinoDoc doc) { return RunCommand(doc, RunMode.Interactive); }
+    }
+}
+
+namespace Rhino.DocObjects
+{
+    public class RhinoObject
+    {
+        internal int Number;
+        public Guid Id { get; } = Guid.NewGuid();
+        public GeometryBase Geometry { get; internal set; }
+        public ObjectAttributes Attributes { get; set; }
+        public ObjectType ObjectType => Geometry.ObjectType;
+    }
+
+    public class ObjRef
+    {
+        readonly RhinoObject o;
+        internal ObjRef(RhinoObject obj) { o = obj; }
+        public Guid ObjectId => o.Id;
+        public RhinoObject Object() { return o; }
+    }
+}
+
+namespace Rhino.DocObjects.Tables
+{
+    public class ObjectTable : IEnumerable<RhinoObject>
+    {
+        readonly RhinoDoc doc; readonly List<RhinoObject> list = new List<RhinoObject>(); int last;
+        internal ObjectTable(RhinoDoc d) { doc = d; }
+        public Guid Add(GeometryBase geometry, ObjectAttributes attributes)
+        {
+            var o = new RhinoObject { Number = ++last, Geometry = geometry, Attributes = attributes?.Duplicate() ?? new ObjectAttributes() };
+            list.Add(o); Tell("added", o); return o.Id;
+        }
+        public bool Replace(Guid objectId, GeometryBase geometry) { var o = Find(objectId); if (o == null) return false; o.Geometry = geometry; Tell("replaced", o); return true; }
+        public bool ModifyAttributes(Guid objectId, ObjectAttributes newAttributes, bool quiet)
+        { var o = Find(objectId); if (o == null) return false; o.Attributes = newAttributes.Duplicate(); if (!quiet) Tell("modified", o); return true; }
+        public bool Delete(Guid objectId, bool quiet) { var o = Find(objectId); if (o == null) return false; list.Remove(o); Tell("deleted", o); return true; }
+        public RhinoObject Find(Guid id) { return list.FirstOrDefault(o => o.Id == id); }
+        internal RhinoObject Find(int number) { return list.FirstOrDefault(o => o.Number == number); }
+        public IEnumerator<RhinoObject> GetEnumerator() { return list.ToList().GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        void Tell(string what, RhinoObject o)
+        { Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} #{1} {2} [{3}] {4}", what, o.Number, o.ObjectType, doc.Layers[o.Attributes.LayerIndex]?.Name, o.Geometry.GetBoundingBox(false))); }
+    }
+
+    /// <summary>Rhino keeps a deleted layer's or material's index; so does this table, with a null in its place.</summary>
+    public class Table<T> : IEnumerable<T> where T : ModelComponent
+    {
+        protected readonly List<T> list = new List<T>();
+        public int Count => list.Count;
+        public T this[int index] => index >= 0 && index < list.Count ? list[index] : null;
+        public int Add(T item) { list.Add(item); return list.Count - 1; }
+        public int Find(string name, bool ignoreDeleted) { return list.FindIndex(x => x != null && x.Name == name); }
+        public IEnumerator<T> GetEnumerator() { return list.Where(x => x != null).GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+    // Layer 0 is the current layer, which Rhino does not delete.
+    public class LayerTable : Table<Layer> { public bool Delete(int index, bool quiet) { if (this[index] == null || index == 0) return false; list[index] = null; return true; } }
+    public class MaterialTable : Table<Material> { public bool DeleteAt(int index) { if (this[index] == null) return false; list[index] = null; return true; } }
+}
+
+namespace Rhino.Input
+{
+    public static class RhinoGet
+    {
+        static Result Ask(string prompt, bool acceptNothing, out string s)
+        { s = RhinoApp.Ask(prompt); return s == null ? Result.Cancel : s == "" ? (acceptNothing ? Result.Nothing : Result.Cancel) : Result.Success; }
+
+        public static Result GetPoint(string prompt, bool acceptNothing, out Point3d point)
+        {
+            point = Point3d.Unset;
+            Result r = Ask(prompt + " (x,y,z)", acceptNothing, out string s);
+            if (r != Result.Success) return r;
+            double[] v = s.Split(',').Select(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
+            if (v.Length < 2 || v.Length > 3 || v.Any(double.IsNaN)) { RhinoApp.WriteLine("Not a point: " + s); return Result.Cancel; }
+            point = new Point3d(v[0], v[1], v.Length > 2 ? v[2] : 0);
+            return Result.Success;
+        }
+
+        public static Result GetNumber(string prompt, bool acceptNothing, ref double outputNumber)
+        {
+            Result r = Ask(prompt + " <" + outputNumber.ToString(CultureInfo.InvariantCulture) + ">", acceptNothing, out string s);
+            if (r != Result.Success) return r;
+            if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double d)) { outputNumber = d; return r; }
+            RhinoApp.WriteLine("Not a number: " + s); return Result.Cancel;
+        }
+
+        public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
+        {
+            Result r = Ask(prompt + (string.IsNullOrEmpty(outputString) ? "" : " <" + outputString + ">"), acceptNothing, out string s);
+            if (r == Result.Success) outputString = s;
+            return r;
+        }
+
+        public static Result GetOneObject(string prompt, bool acceptNothing, ObjectType filter, out ObjRef rhObject)
+        {
+            Result r = GetMultipleObjects(prompt, acceptNothing, filter, out ObjRef[] refs);
+            rhObject = refs?.FirstOrDefault();
+            if (r == Result.Success && refs.Length != 1) { RhinoApp.WriteLine("Pick one object."); return Result.Cancel; }
+            return r;
+        }
+
+        /// <summary>Object numbers as the host prints them, separated by spaces.</summary>
+        public static Result GetMultipleObjects(string prompt, bool acceptNothing, ObjectType filter, out ObjRef[] rhObjects)
+        {
+            rhObjects = null;
+            Result r = Ask(prompt + " (numbers)", acceptNothing, out string s);
+            if (r != Result.Success) return r;
+            var objs = s.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => int.TryParse(x, out int n) ? RhinoDoc.ActiveDoc.Objects.Find(n) : null).ToList();
+            if (objs.Contains(null)) { RhinoApp.WriteLine("No such object: " + s); return Result.Cancel; }
+            rhObjects = objs.Select(o => new ObjRef(o)).ToArray();
+            return Result.Success;
+        }
+    }
+
+    public enum GetResult { Cancel, Nothing, Option }
+}
+
+namespace Rhino.Input.Custom
+{
+    public class GetOption
+    {
+        string prompt; bool nothing; int index;
+        readonly List<string> options = new List<string>();
+        public void SetCommandPrompt(string prompt) { this.prompt = prompt; }
+        public void AcceptNothing(bool enable) { nothing = enable; }
+        public int AddOption(string englishOption) { options.Add(englishOption); return options.Count; }
+        public int OptionIndex() { return index; }
+        public GetResult Get()
+        {
+            string s = RhinoApp.Ask(prompt + " (" + string.Join(" ", options) + ")");
+            if (s == null || s == "") return s == "" && nothing ? GetResult.Nothing : GetResult.Cancel;
+            index = options.FindIndex(o => o.Equals(s, StringComparison.OrdinalIgnoreCase)) + 1;
+            if (index == 0) RhinoApp.WriteLine("Unknown option: " + s);
+            return index == 0 ? GetResult.Cancel : GetResult.Option;
+        }
+    }
+}

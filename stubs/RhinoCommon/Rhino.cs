@@ -16,9 +16,9 @@ namespace Rhino
 {
     public static class RhinoApp
     {
-        public static void WriteLine(string message) { Console.WriteLine(message); }
+        public static void WriteLine(string message) => Console.WriteLine(message);
         // Each prompt reads the next line of standard input and echoes it; null is end of input.
-        internal static string Ask(string prompt) { string s = Console.In.ReadLine()?.Trim(); Console.WriteLine(prompt + ": " + (s ?? "(cancel)")); return s; }
+        internal static string Ask(string prompt) { string s = Console.In.ReadLine()?.Trim(); WriteLine(prompt + ": " + (s ?? "(cancel)")); return s; }
     }
 
     public class RhinoDoc
@@ -31,7 +31,7 @@ namespace Rhino
         public Display.ViewTable Views { get; } = new Display.ViewTable();
     }
 
-    /// <summary>The host's start: loads the plug-in named on the command line and reads standard input as Rhino's command line.</summary>
+    // The host's start: loads the plug-in named on the command line and reads standard input as Rhino's command line.
     static class Host
     {
         static void Main(string[] args)
@@ -78,7 +78,7 @@ namespace Rhino
 
 namespace Rhino.Display { public class ViewTable { public void Redraw() { } } }
 namespace Rhino.PlugIns { public abstract class PlugIn { } }
-namespace Rhino.UI { public static class Dialogs { public static void ShowMessage(string message, string title) { Console.WriteLine(title + ": " + message); } } }
+namespace Rhino.UI { public static class Dialogs { public static void ShowMessage(string message, string title) => RhinoApp.WriteLine(title + ": " + message); } }
 
 namespace Rhino.Commands
 {
@@ -88,7 +88,7 @@ namespace Rhino.Commands
     {
         public abstract string EnglishName { get; }
         protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
-        internal Result Run(RhinoDoc doc) { return RunCommand(doc, RunMode.Interactive); }
+        internal Result Run(RhinoDoc doc) => RunCommand(doc, RunMode.Interactive);
     }
 }
 
@@ -108,7 +108,7 @@ namespace Rhino.DocObjects
         readonly RhinoObject o;
         internal ObjRef(RhinoObject obj) { o = obj; }
         public Guid ObjectId => o.Id;
-        public RhinoObject Object() { return o; }
+        public RhinoObject Object() => o;
     }
 }
 
@@ -127,24 +127,24 @@ namespace Rhino.DocObjects.Tables
         public bool ModifyAttributes(Guid objectId, ObjectAttributes newAttributes, bool quiet)
         { var o = Find(objectId); if (o == null) return false; o.Attributes = newAttributes.Duplicate(); if (!quiet) Tell("modified", o); return true; }
         public bool Delete(Guid objectId, bool quiet) { var o = Find(objectId); if (o == null) return false; list.Remove(o); Tell("deleted", o); return true; }
-        public RhinoObject Find(Guid id) { return list.FirstOrDefault(o => o.Id == id); }
-        internal RhinoObject Find(int number) { return list.FirstOrDefault(o => o.Number == number); }
-        public IEnumerator<RhinoObject> GetEnumerator() { return list.ToList().GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        public RhinoObject Find(Guid id) => list.FirstOrDefault(o => o.Id == id);
+        internal RhinoObject Find(int number) => list.FirstOrDefault(o => o.Number == number);
+        public IEnumerator<RhinoObject> GetEnumerator() => list.ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         void Tell(string what, RhinoObject o)
-        { Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} #{1} {2} [{3}] {4}", what, o.Number, o.ObjectType, doc.Layers[o.Attributes.LayerIndex]?.Name, o.Geometry.GetBoundingBox(false))); }
+        { RhinoApp.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} #{1} {2} [{3}] {4}", what, o.Number, o.ObjectType, doc.Layers[o.Attributes.LayerIndex]?.Name, o.Geometry.GetBoundingBox(false))); }
     }
 
-    /// <summary>Rhino keeps a deleted layer's or material's index; so does this table, with a null in its place.</summary>
+    // Rhino keeps a deleted layer's or material's index; so does this table, with a null in its place.
     public class Table<T> : IEnumerable<T> where T : ModelComponent
     {
         protected readonly List<T> list = new List<T>();
         public int Count => list.Count;
         public T this[int index] => index >= 0 && index < list.Count ? list[index] : null;
         public int Add(T item) { list.Add(item); return list.Count - 1; }
-        public int Find(string name, bool ignoreDeleted) { return list.FindIndex(x => x != null && x.Name == name); }
-        public IEnumerator<T> GetEnumerator() { return list.Where(x => x != null).GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        public int Find(string name, bool ignoreDeleted) => list.FindIndex(x => x != null && x.Name == name);
+        public IEnumerator<T> GetEnumerator() => list.Where(x => x != null).GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
     // Layer 0 is the current layer, which Rhino does not delete.
     public class LayerTable : Table<Layer> { public bool Delete(int index, bool quiet) { if (this[index] == null || index == 0) return false; list[index] = null; return true; } }
@@ -192,7 +192,7 @@ namespace Rhino.Input
             return r;
         }
 
-        /// <summary>Object numbers as the host prints them, separated by spaces.</summary>
+        // Object numbers as the host prints them, separated by spaces.
         public static Result GetMultipleObjects(string prompt, bool acceptNothing, ObjectType filter, out ObjRef[] rhObjects)
         {
             rhObjects = null;
@@ -214,10 +214,10 @@ namespace Rhino.Input.Custom
     {
         string prompt; bool nothing; int index;
         readonly List<string> options = new List<string>();
-        public void SetCommandPrompt(string prompt) { this.prompt = prompt; }
-        public void AcceptNothing(bool enable) { nothing = enable; }
+        public void SetCommandPrompt(string prompt) => this.prompt = prompt;
+        public void AcceptNothing(bool enable) => nothing = enable;
         public int AddOption(string englishOption) { options.Add(englishOption); return options.Count; }
-        public int OptionIndex() { return index; }
+        public int OptionIndex() => index;
         public GetResult Get()
         {
             string s = RhinoApp.Ask(prompt + " (" + string.Join(" ", options) + ")");

@@ -16,7 +16,7 @@ using TalreRen.Licensing;
 
 namespace TalreRen
 {
-    public class CfPlugin : PlugIn
+    public partial class CfPlugin : PlugIn
     {
         static readonly Dictionary<string, (string Help, Func<RhinoDoc, Result> Go)> Commands = new Dictionary<string, (string, Func<RhinoDoc, Result>)>
         {
@@ -24,13 +24,13 @@ namespace TalreRen
             { "CFXHelp", ("List the commands", Help) },
             { "CFXSettings", ("Change the default sizes", Settings) },
             { "CFXRegister", ("Show the licence status and import a licence file", Register) },
-            { "CFXLayerStd", ("Create the standard layers", Later) },
-            { "CFXLayerLang", ("Switch standard layer names between English and Chinese", Later) },
+            { "CFXLayerStd", ("Create the standard layers", LayerStd) },
+            { "CFXLayerLang", ("Switch standard layer names between English and Chinese", LayerLang) },
             { "CFXLayerMatch", ("Move elements to their standard layer", Later) },
-            { "CFXLayerMgr", ("List, show, hide, lock and unlock layers", Later) },
-            { "CFXMaterialMgr", ("List, add and delete materials", Later) },
-            { "CFXPaint", ("Give objects a material", Later) },
-            { "CFXPurge", ("Delete empty layers and unused materials", Later) },
+            { "CFXLayerMgr", ("List, show, hide, lock and unlock layers", LayerMgr) },
+            { "CFXMaterialMgr", ("List, add and delete materials", MaterialMgr) },
+            { "CFXPaint", ("Give objects a material", Paint) },
+            { "CFXPurge", ("Delete empty layers and unused materials", Purge) },
             { "CFXAxisDraw", ("Draw a labelled axis", Later) },
             { "CFXAxisEdit", ("Relabel an axis", Later) },
             { "CFXRefLine", ("Draw an offset reference line", Later) },

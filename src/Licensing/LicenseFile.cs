@@ -16,21 +16,13 @@ namespace TalreRen.Licensing
     {
         public LicenseStatus(bool allowed, bool licensed, string state, string message, string machineCode, string trialEndsUtc, int remainingDays)
         { Allowed = allowed; Licensed = licensed; State = state; Message = message; MachineCode = machineCode; TrialEndsUtc = trialEndsUtc; RemainingDays = remainingDays; }
-        public bool Allowed { get; }
-        public bool Licensed { get; }
-        public string State { get; }
-        public string Message { get; }
-        public string MachineCode { get; }
-        public string TrialEndsUtc { get; }
-        public int RemainingDays { get; }
+        public bool Allowed { get; } public bool Licensed { get; } public string State { get; } public string Message { get; } public string MachineCode { get; } public string TrialEndsUtc { get; } public int RemainingDays { get; }
     }
 
     public sealed class LicenseImportResult
     {
         public LicenseImportResult(bool success, string message, LicenseStatus status) { Success = success; Message = message; Status = status; }
-        public bool Success { get; }
-        public string Message { get; }
-        public LicenseStatus Status { get; }
+        public bool Success { get; } public string Message { get; } public LicenseStatus Status { get; }
     }
 
     /// <summary>

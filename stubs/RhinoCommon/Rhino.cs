@@ -26,8 +26,8 @@ namespace Rhino
         public static RhinoDoc ActiveDoc { get; set; } = new RhinoDoc();
         public RhinoDoc() { Objects = new ObjectTable(this); Layers.Add(new Layer { Name = "Default" }); }
         public ObjectTable Objects { get; }
-        public LayerTable Layers { get; } = new LayerTable();
-        public MaterialTable Materials { get; } = new MaterialTable();
+        public Table<Layer> Layers { get; } = new Table<Layer>();
+        public Table<Material> Materials { get; } = new Table<Material>();
         public Display.ViewTable Views { get; } = new Display.ViewTable();
     }
 
@@ -37,17 +37,12 @@ namespace Rhino
         static void Main(string[] args)
         {
             var cmds = new Dictionary<string, Command>(StringComparer.OrdinalIgnoreCase);
-            var types = Assembly.LoadFrom(args[0]).GetTypes().Concat(new[] { typeof(PolylineCommand), typeof(DeleteCommand) });
-            foreach (Type t in types.Where(t => !t.IsAbstract))
+            foreach (Type t in Assembly.LoadFrom(args[0]).GetTypes().Concat(new[] { typeof(PolylineCommand), typeof(DeleteCommand) }).Where(t => !t.IsAbstract))
                 if (typeof(PlugIns.PlugIn).IsAssignableFrom(t)) Activator.CreateInstance(t);
                 else if (typeof(Command).IsAssignableFrom(t)) { var c = (Command)Activator.CreateInstance(t, true); cmds[c.EnglishName] = c; }
             Console.WriteLine("Commands: " + string.Join(" ", cmds.Keys));
             for (string s; (s = Console.In.ReadLine()) != null;)
-            {
-                if ((s = s.Trim()) == "") continue;
-                Console.WriteLine("Command: " + s);
-                Console.WriteLine(cmds.TryGetValue(s, out Command c) ? s + ": " + c.Run(RhinoDoc.ActiveDoc) : "Unknown command: " + s);
-            }
+                if ((s = s.Trim()) != "") Console.WriteLine("Command: " + s + "\n" + (cmds.TryGetValue(s, out Command c) ? s + ": " + c.Run(RhinoDoc.ActiveDoc) : "Unknown command: " + s));
         }
     }
 
@@ -100,7 +95,6 @@ namespace Rhino.DocObjects
         public Guid Id { get; } = Guid.NewGuid();
         public GeometryBase Geometry { get; internal set; }
         public ObjectAttributes Attributes { get; set; }
-        public ObjectType ObjectType => Geometry.ObjectType;
     }
 
     public class ObjRef
@@ -123,32 +117,32 @@ namespace Rhino.DocObjects.Tables
             var o = new RhinoObject { Number = ++last, Geometry = geometry, Attributes = attributes?.Duplicate() ?? new ObjectAttributes() };
             list.Add(o); Tell("added", o); return o.Id;
         }
-        public bool Replace(Guid objectId, GeometryBase geometry) { var o = Find(objectId); if (o == null) return false; o.Geometry = geometry; Tell("replaced", o); return true; }
+        public bool Replace(Guid objectId, GeometryBase geometry) { var o = Find(objectId); if (o != null) { o.Geometry = geometry; Tell("replaced", o); } return o != null; }
         public bool ModifyAttributes(Guid objectId, ObjectAttributes newAttributes, bool quiet)
-        { var o = Find(objectId); if (o == null) return false; o.Attributes = newAttributes.Duplicate(); if (!quiet) Tell("modified", o); return true; }
-        public bool Delete(Guid objectId, bool quiet) { var o = Find(objectId); if (o == null) return false; list.Remove(o); Tell("deleted", o); return true; }
+        { var o = Find(objectId); if (o != null) { o.Attributes = newAttributes.Duplicate(); if (!quiet) Tell("modified", o); } return o != null; }
+        public bool Delete(Guid objectId, bool quiet) { var o = Find(objectId); if (list.Remove(o)) Tell("deleted", o); return o != null; }
         public RhinoObject Find(Guid id) => list.FirstOrDefault(o => o.Id == id);
         internal RhinoObject Find(int number) => list.FirstOrDefault(o => o.Number == number);
         public IEnumerator<RhinoObject> GetEnumerator() => list.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        void Tell(string what, RhinoObject o)
-        { RhinoApp.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} #{1} {2} [{3}] {4}", what, o.Number, o.ObjectType, doc.Layers[o.Attributes.LayerIndex]?.Name, o.Geometry.GetBoundingBox(false))); }
+        void Tell(string what, RhinoObject o) => RhinoApp.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} #{1} {2} [{3}] {4}", what, o.Number, o.Geometry.ObjectType,
+            doc.Layers[o.Attributes.LayerIndex]?.Name, o.Geometry is Brep b ? new BoundingBox(b.DuplicateVertices()) : o.Geometry.GetBoundingBox(false)));
     }
 
-    // Rhino keeps a deleted layer's or material's index; so does this table, with a null in its place.
+    // The layer and material tables. Rhino keeps a deleted item's index, and so does this table, with a null in its place;
+    // layer 0 is the current layer, which Rhino does not delete.
     public class Table<T> : IEnumerable<T> where T : ModelComponent
     {
-        protected readonly List<T> list = new List<T>();
+        readonly List<T> list = new List<T>();
         public int Count => list.Count;
         public T this[int index] => index >= 0 && index < list.Count ? list[index] : null;
         public int Add(T item) { list.Add(item); return list.Count - 1; }
         public int Find(string name, bool ignoreDeleted) => list.FindIndex(x => x != null && x.Name == name);
+        public bool Delete(int index, bool quiet) => DeleteAt(index);
+        public bool DeleteAt(int index) { bool ok = this[index] != null && (index > 0 || typeof(T) != typeof(Layer)); if (ok) list[index] = null; return ok; }
         public IEnumerator<T> GetEnumerator() => list.Where(x => x != null).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
-    // Layer 0 is the current layer, which Rhino does not delete.
-    public class LayerTable : Table<Layer> { public bool Delete(int index, bool quiet) { if (this[index] == null || index == 0) return false; list[index] = null; return true; } }
-    public class MaterialTable : Table<Material> { public bool DeleteAt(int index) { if (this[index] == null) return false; list[index] = null; return true; } }
 }
 
 namespace Rhino.Input
@@ -158,23 +152,26 @@ namespace Rhino.Input
         static Result Ask(string prompt, bool acceptNothing, out string s)
         { s = RhinoApp.Ask(prompt); return s == null ? Result.Cancel : s == "" ? (acceptNothing ? Result.Nothing : Result.Cancel) : Result.Success; }
 
+        static double[] Numbers(string s, char separator) => s.Split(separator).Select(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
+
         public static Result GetPoint(string prompt, bool acceptNothing, out Point3d point)
         {
             point = Point3d.Unset;
             Result r = Ask(prompt + " (x,y,z)", acceptNothing, out string s);
-            if (r != Result.Success) return r;
-            double[] v = s.Split(',').Select(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
+            double[] v = r == Result.Success ? Numbers(s, ',') : null;
+            if (v == null) return r;
             if (v.Length < 2 || v.Length > 3 || v.Any(double.IsNaN)) { RhinoApp.WriteLine("Not a point: " + s); return Result.Cancel; }
             point = new Point3d(v[0], v[1], v.Length > 2 ? v[2] : 0);
-            return Result.Success;
+            return r;
         }
 
         public static Result GetNumber(string prompt, bool acceptNothing, ref double outputNumber)
         {
             Result r = Ask(prompt + " <" + outputNumber.ToString(CultureInfo.InvariantCulture) + ">", acceptNothing, out string s);
             if (r != Result.Success) return r;
-            if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double d)) { outputNumber = d; return r; }
-            RhinoApp.WriteLine("Not a number: " + s); return Result.Cancel;
+            if (double.IsNaN(Numbers(s, ' ')[0])) { RhinoApp.WriteLine("Not a number: " + s); return Result.Cancel; }
+            outputNumber = Numbers(s, ' ')[0];
+            return r;
         }
 
         public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
@@ -187,7 +184,7 @@ namespace Rhino.Input
         public static Result GetOneObject(string prompt, bool acceptNothing, ObjectType filter, out ObjRef rhObject)
         {
             Result r = GetMultipleObjects(prompt, acceptNothing, filter, out ObjRef[] refs);
-            rhObject = refs?.FirstOrDefault();
+            rhObject = refs?[0];
             if (r == Result.Success && refs.Length != 1) { RhinoApp.WriteLine("Pick one object."); return Result.Cancel; }
             return r;
         }
@@ -201,7 +198,7 @@ namespace Rhino.Input
             var objs = s.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => int.TryParse(x, out int n) ? RhinoDoc.ActiveDoc.Objects.Find(n) : null).ToList();
             if (objs.Contains(null)) { RhinoApp.WriteLine("No such object: " + s); return Result.Cancel; }
             rhObjects = objs.Select(o => new ObjRef(o)).ToArray();
-            return Result.Success;
+            return r;
         }
     }
 
@@ -221,7 +218,7 @@ namespace Rhino.Input.Custom
         public GetResult Get()
         {
             string s = RhinoApp.Ask(prompt + " (" + string.Join(" ", options) + ")");
-            if (s == null || s == "") return s == "" && nothing ? GetResult.Nothing : GetResult.Cancel;
+            if (string.IsNullOrEmpty(s)) return s == "" && nothing ? GetResult.Nothing : GetResult.Cancel;
             index = options.FindIndex(o => o.Equals(s, StringComparison.OrdinalIgnoreCase)) + 1;
             if (index == 0) RhinoApp.WriteLine("Unknown option: " + s);
             return index == 0 ? GetResult.Cancel : GetResult.Option;

@@ -159,13 +159,8 @@ namespace TalreRen
         static List<Point3d> Points(int min, int max)
         {
             var pts = new List<Point3d>();
-            while (pts.Count < max)
-            {
-                Result r = RhinoGet.GetPoint("Point " + (pts.Count + 1), pts.Count >= min, out Point3d p);
-                if (r == Result.Nothing) break;
+            for (Result r; pts.Count < max && (r = RhinoGet.GetPoint("Point " + (pts.Count + 1), pts.Count >= min, out Point3d p)) != Result.Nothing; pts.Add(p))
                 if (r != Result.Success) { RhinoApp.WriteLine("At least " + min + " points are needed."); return null; }
-                pts.Add(p);
-            }
             return pts;
         }
 
@@ -180,68 +175,62 @@ namespace TalreRen
             return Result.Success;
         }
 
-        static List<RhinoObject> Pick(string prompt, bool many, params string[] kinds)
+        // Picked objects, count of them (0: any number) and each of one of the kinds (none: any object); else null.
+        static List<RhinoObject> Pick(string prompt, int count, params string[] kinds)
         {
-            ObjRef[] refs = null;
-            ObjRef one = null;
-            if ((many ? RhinoGet.GetMultipleObjects(prompt, false, ObjectType.AnyObject, out refs) : RhinoGet.GetOneObject(prompt, false, ObjectType.AnyObject, out one)) != Result.Success) return null;
-            var objs = (refs ?? new[] { one }).Select(r => r.Object()).ToList();
-            if (kinds.Length == 0 || objs.All(o => kinds.Contains(Kind(o.Attributes)))) return objs;
-            RhinoApp.WriteLine("Pick a " + string.Join(" or ", kinds) + ".");
+            if (RhinoGet.GetMultipleObjects(prompt, false, ObjectType.AnyObject, out ObjRef[] refs) != Result.Success) return null;
+            var objs = refs.Select(r => r.Object()).ToList();
+            if ((count == 0 || objs.Count == count) && (kinds.Length == 0 || objs.All(o => kinds.Contains(Kind(o.Attributes))))) return objs;
+            RhinoApp.WriteLine("Wrong pick: needs " + (count > 0 ? count + " × " : "") + (kinds.Length > 0 ? string.Join("/", kinds) : "object"));
             return null;
         }
 
-        // The generic edit: each parameter with its current value as default; Enter keeps it.
-        static Result Edit(RhinoDoc doc, string kind)
+        static Result Change(RhinoDoc doc, RhinoObject o, Func<ObjectAttributes, bool> change)
         {
-            RhinoObject o = Pick("Pick a " + kind, false, kind)?[0];
-            if (o == null) return Result.Cancel;
-            ObjectAttributes a = o.Attributes.Duplicate();
-            foreach (string p in Params(kind)) { double v = Get(a, p); if (RhinoGet.GetNumber(p, true, ref v) == Result.Cancel) return Result.Cancel; Set(a, p, v); }
+            ObjectAttributes a = o?.Attributes.Duplicate();
+            if (o == null || !change(a)) return Result.Cancel;
             Save(doc, o.Id, a);
             return Result.Success;
         }
+
+        // The generic edit: each parameter with its current value as default; Enter keeps it.
+        static Result Edit(RhinoDoc doc, string kind) => Change(doc, Pick("Pick a " + kind, 1, kind)?[0],
+            a => Params(kind).All(p => { double v = Get(a, p); bool ok = RhinoGet.GetNumber(p, true, ref v) != Result.Cancel; Set(a, p, v); return ok; }));
 
         static Result AxisDraw(RhinoDoc doc) => Draw(doc, "Axis", 2, 2, 0, (a, p) =>
         {
             string label = (doc.Objects.Count(o => Kind(o.Attributes) == "Axis") + 1).ToString();
-            if (RhinoGet.GetString("Label", true, ref label) == Result.Cancel) return false;
+            bool ok = RhinoGet.GetString("Label", true, ref label) != Result.Cancel;
             a.Name = label;
-            return true;
+            return ok;
         });
 
-        static Result AxisEdit(RhinoDoc doc)
+        static Result AxisEdit(RhinoDoc doc) => Change(doc, Pick("Pick an axis", 1, "Axis")?[0], a =>
         {
-            RhinoObject o = Pick("Pick an axis", false, "Axis")?[0];
-            string label = o?.Attributes.Name;
-            if (o == null || RhinoGet.GetString("Label", false, ref label) != Result.Success) return Result.Cancel;
-            ObjectAttributes a = o.Attributes.Duplicate();
+            string label = a.Name;
+            bool ok = RhinoGet.GetString("Label", false, ref label) == Result.Success;
             a.Name = label;
-            Save(doc, o.Id, a);
-            return Result.Success;
-        }
+            return ok;
+        });
 
         static Result RefLine(RhinoDoc doc) => Draw(doc, "RefLine", 2, 2, 0, (a, p) =>
         {
             double off = Cfg.Load()["RefLine.Offset"];
-            if (RhinoGet.GetNumber("Offset to the left", true, ref off) == Result.Cancel) return false;
+            bool ok = RhinoGet.GetNumber("Offset to the left", true, ref off) != Result.Cancel;
             Set(a, "Offset", off);
-            return true;
+            return ok;
         });
 
         static Result WallFromGrid(RhinoDoc doc)
         {
-            List<RhinoObject> axes = Pick("Pick axes", true, "Axis");
-            if (axes == null) return Result.Cancel;
-            axes.ForEach(o => Add(doc, "Wall", Path(o.Attributes)));
-            return Result.Success;
+            List<RhinoObject> axes = Pick("Pick axes", 0, "Axis");
+            axes?.ForEach(o => Add(doc, "Wall", Path(o.Attributes)));
+            return axes == null ? Result.Cancel : Result.Success;
         }
 
         static Result WallOutline(RhinoDoc doc)
         {
-            RhinoObject o = Pick("Pick a polyline", false)?[0];
-            if (o == null) return Result.Cancel;
-            if (!(o.Geometry is Curve c && c.TryGetPolyline(out Polyline pl))) { RhinoApp.WriteLine("Pick a polyline."); return Result.Cancel; }
+            if (!(Pick("Pick a polyline", 1)?[0].Geometry is Curve c && c.TryGetPolyline(out Polyline pl))) { RhinoApp.WriteLine("No polyline."); return Result.Cancel; }
             for (int i = 0; i + 1 < pl.Count; i++) Add(doc, "Wall", new[] { pl[i], pl[i + 1] });
             return Result.Success;
         }
@@ -249,49 +238,38 @@ namespace TalreRen
         // Two walls are extended or trimmed to the crossing of their lines; inserts keep their place in the model.
         static Result WallJoin(RhinoDoc doc)
         {
-            List<RhinoObject> w = Pick("Pick two walls", true, "Wall");
+            List<RhinoObject> w = Pick("Pick two walls", 2, "Wall");
             if (w == null) return Result.Cancel;
-            if (w.Count != 2) { RhinoApp.WriteLine("Pick two walls."); return Result.Cancel; }
             Point3d[] p = Path(w[0].Attributes), q = Path(w[1].Attributes);
             Vector3d d = p[1] - p[0], e = q[1] - q[0];
             double den = d.X * e.Y - d.Y * e.X;
             if (Math.Abs(den) < 1e-9 * d.Length * e.Length) { RhinoApp.WriteLine("Parallel walls can't be joined."); return Result.Failure; }
-            double t = ((q[0].X - p[0].X) * e.Y - (q[0].Y - p[0].Y) * e.X) / den;
-            Point3d x = p[0] + d * t;
+            Point3d x = p[0] + d * (((q[0].X - p[0].X) * e.Y - (q[0].Y - p[0].Y) * e.X) / den);
             foreach (RhinoObject o in w)
-            {
-                ObjectAttributes a = o.Attributes.Duplicate();
-                Point3d[] ends = Path(a);
-                Point3d xi = new Point3d(x.X, x.Y, ends[0].Z);
-                int end = xi.DistanceTo(ends[0]) < xi.DistanceTo(ends[1]) ? 0 : 1;
-                if (end == 0)
-                    foreach (RhinoObject i in Inserts(doc, o.Id))
+                Change(doc, o, a =>
+                {
+                    Point3d[] ends = Path(a);
+                    Point3d xi = new Point3d(x.X, x.Y, ends[0].Z);
+                    int end = xi.DistanceTo(ends[0]) < xi.DistanceTo(ends[1]) ? 0 : 1;
+                    foreach (RhinoObject i in end == 0 ? Inserts(doc, o.Id) : new RhinoObject[0])
                     {
                         ObjectAttributes ia = i.Attributes.Duplicate();
                         Set(ia, "Offset", Get(ia, "Offset") + (ends[0] - xi) * Dir(ends[0], ends[1]));
                         doc.Objects.ModifyAttributes(i.Id, ia, true);
                     }
-                ends[end] = xi;
-                SetPath(a, ends);
-                Save(doc, o.Id, a);
-            }
+                    ends[end] = xi;
+                    SetPath(a, ends);
+                    return true;
+                });
             return Result.Success;
         }
 
         static Result LayerMatch(RhinoDoc doc)
         {
-            List<RhinoObject> objs = Pick("Pick elements", true);
+            List<RhinoObject> objs = Pick("Pick elements", 0)?.Where(o => Kind(o.Attributes) != null && o.Attributes.LayerIndex != StdLayer(doc, Kind(o.Attributes))).ToList();
             if (objs == null) return Result.Cancel;
-            int n = 0;
-            foreach (RhinoObject o in objs.Where(o => Kind(o.Attributes) != null))
-            {
-                ObjectAttributes a = o.Attributes.Duplicate();
-                a.LayerIndex = StdLayer(doc, Kind(a));
-                if (a.LayerIndex == o.Attributes.LayerIndex) continue;
-                doc.Objects.ModifyAttributes(o.Id, a, false);
-                n++;
-            }
-            RhinoApp.WriteLine(n + " elements moved to their standard layer.");
+            objs.ForEach(o => Change(doc, o, a => (a.LayerIndex = StdLayer(doc, Kind(a))) >= 0));
+            RhinoApp.WriteLine(objs.Count + " elements moved to their standard layer.");
             return Result.Success;
         }
     }

@@ -8,7 +8,6 @@ namespace TalreRen.Tests
 {
     public class ElementTests : HostTest
     {
-        void Has(params string[] lines) { foreach (string l in lines) Assert.Contains(l, Out); }
         RhinoObject Obj(int i) => Doc.Objects.ElementAt(i - 1);
 
         [Theory]
@@ -24,7 +23,7 @@ namespace TalreRen.Tests
         [InlineData("CFXAxisDraw", "0,0|0,6000|", "#1 Curve [Axis] 0,0,0 - 0,6000,0")]
         public void DrawAddsElementsOfTheRightSizeOnTheirLayer(string command, string input, string expected)
         {
-            Assert.Equal(Result.Success, Cmd(command, input.Split('|')));
+            Assert.Equal(Result.Success, Cmd(command + "|" + input));
             Has(expected.Split('|'));
         }
 
@@ -39,61 +38,61 @@ namespace TalreRen.Tests
         [InlineData("CFXCurtainEdit", "CFXCurtainDraw", "0,0|3000,0", "2000|", "#1 Brep [Curtain Wall] 0,-25,0 - 3000,25,2000")]
         public void EditChangesAParameterAndTheGeometryFollows(string edit, string draw, string input, string answers, string expected)
         {
-            Cmd(draw, input.Split('|'));
-            Assert.Equal(Result.Success, Cmd(edit, ("1|" + answers).Split('|')));
+            Cmd(draw + "|" + input);
+            Assert.Equal(Result.Success, Cmd(edit + "|1|" + answers));
             Has("replaced " + expected);
         }
 
         [Fact]
         public void EditOfAnotherKindIsToldAndChangesNothing()
         {
-            Cmd("CFXColumnDraw", "0,0", "");
-            Assert.Equal(Result.Cancel, Cmd("CFXWallEdit", "1", "300"));
-            Has("Pick a Wall.");
+            Cmd("CFXColumnDraw|0,0|");
+            Assert.Equal(Result.Cancel, Cmd("CFXWallEdit|1|300"));
+            Has("Wrong pick: needs 1 × Wall");
             Assert.Equal(400, CfPlugin.Get(Obj(1).Attributes, "Width"));
         }
 
         [Fact]
         public void AxisLabelsDefaultToTheNextNumberAndAxisEditRelabels()
         {
-            Cmd("CFXAxisDraw", "0,0", "0,6000", "");
-            Cmd("CFXAxisDraw", "1000,0", "1000,6000", "");
+            Cmd("CFXAxisDraw|0,0|0,6000|");
+            Cmd("CFXAxisDraw|1000,0|1000,6000|");
             Has("Label <2>: ");
-            Assert.Equal(Result.Success, Cmd("CFXAxisEdit", "1", "A"));
+            Assert.Equal(Result.Success, Cmd("CFXAxisEdit|1|A"));
             Assert.Equal(new[] { "A", "2" }, Doc.Objects.Select(o => o.Attributes.Name));
         }
 
         [Fact]
         public void WallsFromGridAndOutline()
         {
-            Cmd("CFXAxisDraw", "0,0", "0,6000", "");
-            Cmd("CFXAxisDraw", "4000,0", "4000,6000", "");
-            Assert.Equal(Result.Success, Cmd("CFXWallFromGrid", "1 2"));
+            Cmd("CFXAxisDraw|0,0|0,6000|");
+            Cmd("CFXAxisDraw|4000,0|4000,6000|");
+            Assert.Equal(Result.Success, Cmd("CFXWallFromGrid|1 2"));
             Has("#3 Brep [Wall] -100,0,0 - 100,6000,3000", "#4 Brep [Wall] 3900,0,0 - 4100,6000,3000");
-            Assert.Equal(Result.Cancel, Cmd("CFXWallFromGrid", "3"));
+            Assert.Equal(Result.Cancel, Cmd("CFXWallFromGrid|3"));
             Doc.Objects.Add(new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(4000, 0, 0), new Point3d(4000, 3000, 0) }), null);
-            Assert.Equal(Result.Success, Cmd("CFXWallOutline", "5"));
+            Assert.Equal(Result.Success, Cmd("CFXWallOutline|5"));
             Has("#6 Brep [Wall] 0,-100,0 - 4000,100,3000", "#7 Brep [Wall] 3900,0,0 - 4100,3000,3000");
         }
 
         [Fact]
         public void WallJoinMeetsAtTheCrossingAndRefusesParallelWalls()
         {
-            Cmd("CFXWallDraw", "0,5000", "3000,5000", "");
-            Cmd("CFXWallDraw", "6000,1000", "6000,8000", "");
-            Cmd("CFXWallDraw", "0,0", "3000,0", "");
-            Assert.Equal(Result.Success, Cmd("CFXWallJoin", "1 2"));
+            Cmd("CFXWallDraw|0,5000|3000,5000|");
+            Cmd("CFXWallDraw|6000,1000|6000,8000|");
+            Cmd("CFXWallDraw|0,0|3000,0|");
+            Assert.Equal(Result.Success, Cmd("CFXWallJoin|1 2"));
             Has("#1 Brep [Wall] 0,4900,0 - 6000,5100,3000", "#2 Brep [Wall] 5900,1000,0 - 6100,5000,3000");
-            Assert.Equal(Result.Failure, Cmd("CFXWallJoin", "1 3"));
+            Assert.Equal(Result.Failure, Cmd("CFXWallJoin|1 3"));
             Has("Parallel");
         }
 
         [Fact]
         public void LayerMatchMovesElementsBackToTheirLayer()
         {
-            Cmd("CFXColumnDraw", "0,0", "1000,0", "");
+            Cmd("CFXColumnDraw|0,0|1000,0|");
             foreach (RhinoObject o in Doc.Objects) { var a = o.Attributes.Duplicate(); a.LayerIndex = 0; Doc.Objects.ModifyAttributes(o.Id, a, true); }
-            Assert.Equal(Result.Success, Cmd("CFXLayerMatch", "1 2"));
+            Assert.Equal(Result.Success, Cmd("CFXLayerMatch|1 2"));
             Has("2 elements moved");
             Assert.All(Doc.Objects, o => Assert.Equal("Column", Doc.Layers[o.Attributes.LayerIndex].Name));
         }
@@ -101,11 +100,11 @@ namespace TalreRen.Tests
         [Fact]
         public void BuilderRules()
         {
-            Cmd("CFXStairDraw", "0,0", "3000,0");
-            Cmd("CFXSettings", "StairRiser", "150", "");
-            Cmd("CFXStairDraw", "0,0", "3000,0");
+            Cmd("CFXStairDraw|0,0|3000,0");
+            Cmd("CFXSettings|StairRiser|150|");
+            Cmd("CFXStairDraw|0,0|3000,0");
             Assert.Equal(new[] { 18, 20 }, Doc.Objects.Select(o => CfPlugin.Prisms(Doc, o.Attributes, o.Id).Count));
-            Cmd("CFXSlabDraw", "0,0", "0,4000", "5000,4000", "");
+            Cmd("CFXSlabDraw|0,0|0,4000|5000,4000|");
             Assert.Equal(new Point3d(5000, 4000, 0), CfPlugin.Path(Obj(3).Attributes)[0]);
         }
     }

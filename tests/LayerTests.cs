@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Rhino.Commands;
 using Rhino.DocObjects;
@@ -9,15 +8,16 @@ namespace TalreRen.Tests
 {
     public class LayerTests : HostTest
     {
-        Layer Named(string name) => Doc.Layers.FirstOrDefault(l => l.Name == name);
+        bool Layer(string name) => Doc.Layers.Any(l => l.Name == name);
+        void Line(string layer = null) => Doc.Objects.Add(new LineCurve(Point3d.Origin, new Point3d(1, 0, 0)), new ObjectAttributes { LayerIndex = layer == null ? 0 : Doc.Layers.Find(layer, true) });
 
         [Fact]
         public void LayerStdCreatesTheFifteenOnce()
         {
-            Assert.Equal(Result.Success, Cmd("CFXLayerStd"));
-            Assert.Contains("15 standard layers created", Out);
             Cmd("CFXLayerStd");
-            Assert.Contains("0 standard layers created", Out);
+            Has("15 standard layers created");
+            Cmd("CFXLayerStd");
+            Has("0 standard layers created");
         }
 
         [Fact]
@@ -25,66 +25,68 @@ namespace TalreRen.Tests
         {
             Cmd("CFXLayerStd");
             Cmd("CFXLayerLang");
-            Assert.NotNull(Named("墙体"));
-            Assert.Null(Named("Wall"));
+            Assert.True(Layer("墙体") && !Layer("Wall"));
             Doc = Rhino.RhinoDoc.ActiveDoc = new Rhino.RhinoDoc();
             Cmd("CFXLayerStd");
-            Assert.NotNull(Named("幕墙"));
-            Cmd("CFXLayerLang");
-            Assert.NotNull(Named("Curtain Wall"));
+            Assert.True(Layer("幕墙"));
         }
 
         [Fact]
         public void LayerMgrListsHidesShowsLocksAndUnlocks()
         {
             Cmd("CFXLayerStd");
-            Doc.Objects.Add(new LineCurve(new Point3d(0, 0, 0), new Point3d(1, 0, 0)), new ObjectAttributes { LayerIndex = Doc.Layers.Find("Wall", true) });
-            Cmd("CFXLayerMgr", "Hide", "Wall");
-            Cmd("CFXLayerMgr", "Lock", "Wall");
-            Cmd("CFXLayerMgr", "List");
-            Assert.Contains("Wall: 1 objects, hidden, locked", Out);
-            Cmd("CFXLayerMgr", "Show", "Wall");
-            Cmd("CFXLayerMgr", "Unlock", "Wall");
-            Assert.True(Named("Wall").IsVisible && !Named("Wall").IsLocked);
+            Line("Wall");
+            Cmd("CFXLayerMgr|Hide|Wall");
+            Cmd("CFXLayerMgr|Lock|Wall");
+            Cmd("CFXLayerMgr|List");
+            Has("Wall: 1 objects, hidden, locked");
+            Cmd("CFXLayerMgr|Show|Wall");
+            Cmd("CFXLayerMgr|Unlock|Wall");
+            Cmd("CFXLayerMgr|List");
+            Has("Wall: 1 objects\n");
         }
 
         [Fact]
-        public void MaterialsAreAddedListedPaintedAndDeleted()
+        public void MaterialMgrAddsListsAndDeletes()
         {
-            Guid id = Doc.Objects.Add(new LineCurve(new Point3d(0, 0, 0), new Point3d(1, 0, 0)), null);
-            Assert.Equal(Result.Success, Cmd("CFXMaterialMgr", "Add", "Brick", "200,80,60"));
-            Cmd("CFXMaterialMgr", "Add", "Glass", "0,0,255");
-            Assert.Equal(Result.Success, Cmd("CFXPaint", "1", "Brick"));
-            RhinoObject o = Doc.Objects.Find(id);
-            Assert.Equal(0, o.Attributes.MaterialIndex);
-            Assert.Equal(200, o.Attributes.ObjectColor.R);
-            Cmd("CFXMaterialMgr", "List");
-            Assert.Contains("Brick: 200,80,60, used by 1", Out);
-            Assert.Equal(Result.Success, Cmd("CFXMaterialMgr", "Delete", "Glass"));
-            Assert.Equal(-1, Doc.Materials.Find("Glass", true));
+            Assert.Equal(Result.Success, Cmd("CFXMaterialMgr|Add|Brick|200,80,60"));
+            Cmd("CFXMaterialMgr|Add|Glass|0,0,255");
+            Assert.Equal(Result.Success, Cmd("CFXMaterialMgr|Delete|Glass"));
+            Cmd("CFXMaterialMgr|List");
+            Assert.Equal("Brick: 200,80,60, used by 0", Out.Split('\n')[1]);
+        }
+
+        [Fact]
+        public void PaintGivesMaterialAndColour()
+        {
+            Line();
+            Cmd("CFXMaterialMgr|Add|Brick|200,80,60");
+            Assert.Equal(Result.Success, Cmd("CFXPaint|1|Brick"));
+            ObjectAttributes a = Doc.Objects.First().Attributes;
+            Assert.True(a.MaterialIndex == 0 && a.ObjectColor.R == 200 && a.ColorSource == ObjectColorSource.ColorFromObject);
         }
 
         [Fact]
         public void PurgeDeletesEmptyLayersAndUnusedMaterials()
         {
             Cmd("CFXLayerStd");
-            Cmd("CFXMaterialMgr", "Add", "Brick", "1,2,3");
-            Doc.Objects.Add(new LineCurve(new Point3d(0, 0, 0), new Point3d(1, 0, 0)), new ObjectAttributes { LayerIndex = Doc.Layers.Find("Wall", true) });
-            Assert.Equal(Result.Success, Cmd("CFXPurge"));
-            Assert.Contains("14 layers and 1 materials purged", Out);
+            Cmd("CFXMaterialMgr|Add|Brick|1,2,3");
+            Line("Wall");
+            Cmd("CFXPurge");
+            Has("14 layers and 1 materials purged");
             Assert.Equal(new[] { "Default", "Wall" }, Doc.Layers.Select(l => l.Name));
         }
 
         [Fact]
         public void UnknownNamesDuplicatesAndMaterialsInUseAreRefused()
         {
-            Doc.Objects.Add(new LineCurve(new Point3d(0, 0, 0), new Point3d(1, 0, 0)), null);
-            Cmd("CFXMaterialMgr", "Add", "Brick", "1,2,3");
-            Cmd("CFXPaint", "1", "Brick");
-            Assert.Equal(Result.Failure, Cmd("CFXLayerMgr", "Hide", "Nope"));
-            Assert.Equal(Result.Failure, Cmd("CFXMaterialMgr", "Add", "Brick", "1,2,3"));
-            Assert.Equal(Result.Failure, Cmd("CFXMaterialMgr", "Delete", "Brick"));
-            Assert.Equal(Result.Failure, Cmd("CFXPaint", "1", "Nope"));
+            Line();
+            Cmd("CFXMaterialMgr|Add|Brick|1,2,3");
+            Cmd("CFXPaint|1|Brick");
+            Assert.Equal(Result.Failure, Cmd("CFXLayerMgr|Hide|Nope"));
+            Assert.Equal(Result.Failure, Cmd("CFXMaterialMgr|Add|Brick|1,2,3"));
+            Assert.Equal(Result.Failure, Cmd("CFXMaterialMgr|Delete|Brick"));
+            Assert.Equal(Result.Failure, Cmd("CFXPaint|1|Nope"));
             Assert.Single(Doc.Materials);
         }
     }

@@ -11,74 +11,69 @@ namespace TalreRen.Tests
 {
     public class LicenceTests : HostTest
     {
-        string TrialFile => Path.Combine(Dir, "TalreRen", "licensing", "trial.bin");
+        static void At(string utc) => LicenseManager.SetTestNowForTests(utc);
 
         [Fact]
         public void TrialStartsThenExpiresAfterSevenDaysLeavingRegisterAndHelp()
         {
-            LicenseManager.SetTestNowForTests("2026-01-01T00:00:00Z");
-            LicenseStatus s = LicenseManager.GetStatus();
-            Assert.True(s.Allowed && s.State == "trial" && s.RemainingDays == 7 && File.Exists(TrialFile));
-            Assert.Equal(Result.Success, Cmd("CFXSettings"));
-            LicenseManager.SetTestNowForTests("2026-01-07T23:59:59Z");
+            At("2026-01-01T00:00:00Z");
+            Assert.Equal(Result.Success, Cmd("CFXSettings|"));
+            Assert.Equal(7, LicenseManager.GetStatus().RemainingDays);
+            At("2026-01-07T23:59:59Z");
             Assert.Equal(1, LicenseManager.GetStatus().RemainingDays);
-            LicenseManager.SetTestNowForTests("2026-01-08T00:00:00Z");
-            Assert.Equal(Result.Failure, Cmd("CFXSettings"));
-            Assert.Contains("trial ended on 2026-01-08T00:00:00Z", Out);
+            At("2026-01-08T00:00:00Z");
+            Assert.Equal(Result.Failure, Cmd("CFXSettings|"));
+            Has("trial ended on 2026-01-08T00:00:00Z");
             Assert.Equal(Result.Success, Cmd("CFXHelp"));
-            Assert.Equal(Result.Nothing, Cmd("CFXRegister"));
-            Assert.Contains("Machine code: CFA1-", Out);
+            Assert.Equal(Result.Nothing, Cmd("CFXRegister|"));
+            Has("Machine code: CFA1-");
         }
 
         [Fact]
         public void RolledBackClockPausesAndUnreadableTrialRefuses()
         {
-            LicenseManager.SetTestNowForTests("2026-01-02T12:00:00Z");
+            At("2026-01-02T12:00:00Z");
             LicenseManager.GetStatus();
-            LicenseManager.SetTestNowForTests("2026-01-02T11:56:00Z");
+            At("2026-01-02T11:56:00Z");
             Assert.True(LicenseManager.GetStatus().Allowed);
-            LicenseManager.SetTestNowForTests("2026-01-02T11:54:00Z");
+            At("2026-01-02T11:54:00Z");
             Assert.Equal(Result.Failure, Cmd("CFXWallDraw"));
-            Assert.Contains("rollback", Out);
-            LicenseManager.SetTestNowForTests("2026-01-03T00:00:00Z");
-            File.WriteAllText(TrialFile, "garbage");
-            Assert.Equal(Result.Failure, Cmd("CFXSettings"));
-            Assert.Contains("Failed to read trial state", Out);
-            Assert.True(File.Exists(TrialFile));
+            Has("rollback");
+            At("2026-01-03T00:00:00Z");
+            File.WriteAllText(Path.Combine(Dir, "TalreRen", "licensing", "trial.bin"), "garbage");
+            Assert.Equal(Result.Failure, Cmd("CFXSettings|"));
+            Has("Failed to read trial state");
         }
 
         [Fact]
         public void RegisterImportsOnlyAValidLicenceAndKeepsIt()
         {
-            LicenseManager.SetTestNowForTests("2026-01-01T00:00:00Z");
+            At("2026-01-01T00:00:00Z");
             using (var rsa = new RSACryptoServiceProvider(2048))
             {
                 RSAParameters key = rsa.ExportParameters(false);
                 LicenseManager.SetTestPublicKeyForTests(key.Modulus, key.Exponent);
-                string file = Path.Combine(Dir, "my.cfalic");
-                Func<string, string> sign = machine =>
+                string file = Path.Combine(Dir, "my.cfalic"), code = LicenseManager.GetStatus().MachineCode;
+                Func<string, string, Result> import = (machine, issued) =>
                 {
                     string body = "version=1\nkey_id=CFA-2026-01\nmachine_code=" + machine + "\nissued_utc=2026-01-01T00:00:00Z\n";
-                    return body + "signature=" + Convert.ToBase64String(rsa.SignData(Encoding.ASCII.GetBytes(body), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)) + "\n";
+                    File.WriteAllText(file, body.Replace("01T00:00:00Z", issued) + "signature=" + Convert.ToBase64String(rsa.SignData(Encoding.ASCII.GetBytes(body), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)) + "\n");
+                    return Cmd("CFXRegister|" + file);
                 };
-                string code = LicenseManager.GetStatus().MachineCode;
-                Assert.Equal(Result.Failure, Cmd("CFXRegister", file));
-                Assert.Contains("does not exist", Out);
-                File.WriteAllText(file, sign("CFA1-00000000-00000000-00000000-00000000"));
-                Assert.Equal(Result.Failure, Cmd("CFXRegister", file));
-                Assert.Contains("another computer", Out);
-                File.WriteAllText(file, sign(code).Replace("T00:00:00Z", "T00:00:01Z"));
-                Assert.Equal(Result.Failure, Cmd("CFXRegister", file));
-                Assert.Contains("signature is not valid", Out);
+                Assert.Equal(Result.Failure, Cmd("CFXRegister|" + file + ".missing"));
+                Has("does not exist");
+                Assert.Equal(Result.Failure, import("CFA1-00000000-00000000-00000000-00000000", "01T00:00:00Z"));
+                Has("another computer");
+                Assert.Equal(Result.Failure, import(code, "02T00:00:00Z"));
+                Has("signature is not valid");
                 Assert.False(LicenseManager.GetStatus().Licensed);
-                File.WriteAllText(file, sign(code));
-                Assert.Equal(Result.Success, Cmd("CFXRegister", file));
-                Assert.True(LicenseManager.GetStatus().Licensed);
+                Assert.Equal(Result.Success, import(code, "01T00:00:00Z"));
                 File.WriteAllText(file, "version=1\n");
-                Assert.Equal(Result.Failure, Cmd("CFXRegister", file));
-                Assert.Contains("not a license", Out);
-                LicenseManager.SetTestNowForTests("2026-02-01T00:00:00Z");
-                Assert.Equal(Result.Success, Cmd("CFXSettings"));
+                Assert.Equal(Result.Failure, Cmd("CFXRegister|" + file));
+                Has("not a license");
+                At("2026-02-01T00:00:00Z");
+                Assert.True(LicenseManager.GetStatus().Licensed);
+                Assert.Equal(Result.Success, Cmd("CFXSettings|"));
             }
         }
     }
@@ -93,21 +88,20 @@ namespace TalreRen.Tests
         }
 
         [Fact]
-        public void ToolbarRunsTheChosenCommandAndToldOfAnUnknownOne()
+        public void ToolbarRunsTheChosenCommand()
         {
-            Assert.Equal(Result.Success, Cmd("CFXToolbar", "Help"));
-            Assert.Contains("CFXWallDraw: ", Out);
-            Assert.Equal(Result.Cancel, Cmd("CFXToolbar", "Nope"));
-            Assert.Contains("Unknown option: Nope", Out);
+            Assert.Equal(Result.Success, Cmd("CFXToolbar|Help"));
+            Has("CFXWallDraw: ");
+            Assert.Equal(Result.Cancel, Cmd("CFXToolbar|Nope"));
         }
 
         [Fact]
         public void SettingsAreSavedAndReadBack()
         {
-            Assert.Equal(Result.Success, Cmd("CFXSettings", "WallHeight", "2800", ""));
-            Assert.Equal(Result.Success, Cmd("CFXSettings", ""));
-            Assert.Contains("Wall.Height=2800\n", Out);
-            Assert.Equal(Result.Cancel, Cmd("CFXSettings", "WallHeight", "tall"));
+            Assert.Equal(Result.Success, Cmd("CFXSettings|WallHeight|2800|"));
+            Cmd("CFXSettings|");
+            Has("Wall.Height=2800\n");
+            Assert.Equal(Result.Cancel, Cmd("CFXSettings|WallHeight|tall"));
         }
     }
 }

@@ -181,14 +181,6 @@ namespace Rhino.Input
             return r;
         }
 
-        public static Result GetOneObject(string prompt, bool acceptNothing, ObjectType filter, out ObjRef rhObject)
-        {
-            Result r = GetMultipleObjects(prompt, acceptNothing, filter, out ObjRef[] refs);
-            rhObject = refs?[0];
-            if (r == Result.Success && refs.Length != 1) { RhinoApp.WriteLine("Pick one object."); return Result.Cancel; }
-            return r;
-        }
-
         // Object numbers as the host prints them, separated by spaces.
         public static Result GetMultipleObjects(string prompt, bool acceptNothing, ObjectType filter, out ObjRef[] rhObjects)
         {

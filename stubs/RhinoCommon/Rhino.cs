@@ -42,7 +42,7 @@ namespace Rhino
                 else if (typeof(Command).IsAssignableFrom(t)) { var c = (Command)Activator.CreateInstance(t, true); cmds[c.EnglishName] = c; }
             Console.WriteLine("Commands: " + string.Join(" ", cmds.Keys));
             for (string s; (s = Console.In.ReadLine()) != null;)
-                if ((s = s.Trim()) != "") Console.WriteLine("Command: " + s + "\n" + (cmds.TryGetValue(s, out Command c) ? s + ": " + c.Run(RhinoDoc.ActiveDoc) : "Unknown command: " + s));
+                if ((s = s.Trim()) != "") { Console.WriteLine("Command: " + s); Console.WriteLine(cmds.TryGetValue(s, out Command c) ? s + ": " + c.Run(RhinoDoc.ActiveDoc) : "Unknown command: " + s); }
         }
     }
 

@@ -7,101 +7,100 @@ using Rhino.Commands;
 using TalreRen.Licensing;
 using Xunit;
 
-namespace TalreRen.Tests
+namespace TalreRen.Tests;
+
+public class LicenceTests : HostTest
 {
-    public class LicenceTests : HostTest
+    static void At(string utc) => LicenseManager.SetTestNowForTests(utc);
+
+    [Fact]
+    public void TrialStartsThenExpiresAfterSevenDaysLeavingRegisterAndHelp()
     {
-        static void At(string utc) => LicenseManager.SetTestNowForTests(utc);
-
-        [Fact]
-        public void TrialStartsThenExpiresAfterSevenDaysLeavingRegisterAndHelp()
-        {
-            At("2026-01-01T00:00:00Z");
-            Assert.Equal(Result.Success, Cmd("CFXSettings|"));
-            Assert.Equal(7, LicenseManager.GetStatus().RemainingDays);
-            At("2026-01-07T23:59:59Z");
-            Assert.Equal(1, LicenseManager.GetStatus().RemainingDays);
-            At("2026-01-08T00:00:00Z");
-            Assert.Equal(Result.Failure, Cmd("CFXSettings|"));
-            Has("trial ended on 2026-01-08T00:00:00Z");
-            Assert.Equal(Result.Success, Cmd("CFXHelp"));
-            Assert.Equal(Result.Nothing, Cmd("CFXRegister|"));
-            Has("Machine code: CFA1-");
-        }
-
-        [Fact]
-        public void RolledBackClockPausesAndUnreadableTrialRefuses()
-        {
-            At("2026-01-02T12:00:00Z");
-            LicenseManager.GetStatus();
-            At("2026-01-02T11:56:00Z");
-            Assert.True(LicenseManager.GetStatus().Allowed);
-            At("2026-01-02T11:54:00Z");
-            Assert.Equal(Result.Failure, Cmd("CFXWallDraw"));
-            Has("rollback");
-            At("2026-01-03T00:00:00Z");
-            File.WriteAllText(Path.Combine(Dir, "TalreRen", "licensing", "trial.bin"), "garbage");
-            Assert.Equal(Result.Failure, Cmd("CFXSettings|"));
-            Has("Failed to read trial state");
-        }
-
-        [Fact]
-        public void RegisterImportsOnlyAValidLicenceAndKeepsIt()
-        {
-            At("2026-01-01T00:00:00Z");
-            using (var rsa = new RSACryptoServiceProvider(2048))
-            {
-                RSAParameters key = rsa.ExportParameters(false);
-                LicenseManager.SetTestPublicKeyForTests(key.Modulus, key.Exponent);
-                string file = Path.Combine(Dir, "my.cfalic"), code = LicenseManager.GetStatus().MachineCode;
-                Func<string, string, Result> import = (machine, issued) =>
-                {
-                    string body = "version=1\nkey_id=CFA-2026-01\nmachine_code=" + machine + "\nissued_utc=2026-01-01T00:00:00Z\n";
-                    File.WriteAllText(file, body.Replace("01T00:00:00Z", issued) + "signature=" + Convert.ToBase64String(rsa.SignData(Encoding.ASCII.GetBytes(body), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)) + "\n");
-                    return Cmd("CFXRegister|" + file);
-                };
-                Assert.Equal(Result.Failure, Cmd("CFXRegister|" + file + ".missing"));
-                Has("does not exist");
-                Assert.Equal(Result.Failure, import("CFA1-00000000-00000000-00000000-00000000", "01T00:00:00Z"));
-                Has("another computer");
-                Assert.Equal(Result.Failure, import(code, "02T00:00:00Z"));
-                Has("signature is not valid");
-                Assert.False(LicenseManager.GetStatus().Licensed);
-                Assert.Equal(Result.Success, import(code, "01T00:00:00Z"));
-                File.WriteAllText(file, "version=1\n");
-                Assert.Equal(Result.Failure, Cmd("CFXRegister|" + file));
-                Has("not a license");
-                At("2026-02-01T00:00:00Z");
-                Assert.True(LicenseManager.GetStatus().Licensed);
-                Assert.Equal(Result.Success, Cmd("CFXSettings|"));
-            }
-        }
+        At("2026-01-01T00:00:00Z");
+        Assert.Equal(Result.Success, Cmd("CFXSettings|"));
+        Assert.Equal(7, LicenseManager.GetStatus().RemainingDays);
+        At("2026-01-07T23:59:59Z");
+        Assert.Equal(1, LicenseManager.GetStatus().RemainingDays);
+        At("2026-01-08T00:00:00Z");
+        Assert.Equal(Result.Failure, Cmd("CFXSettings|"));
+        Has("trial ended on 2026-01-08T00:00:00Z");
+        Assert.Equal(Result.Success, Cmd("CFXHelp"));
+        Assert.Equal(Result.Nothing, Cmd("CFXRegister|"));
+        Has("Machine code: CFA1-");
     }
 
-    public class GeneralCommandTests : HostTest
+    [Fact]
+    public void RolledBackClockPausesAndUnreadableTrialRefuses()
     {
-        [Fact]
-        public void HelpListsEveryCommand()
-        {
-            Assert.Equal(Result.Success, Cmd("CFXHelp"));
-            Assert.Equal(49, Out.Split('\n').Count(l => l.StartsWith("CFX")));
-        }
+        At("2026-01-02T12:00:00Z");
+        LicenseManager.GetStatus();
+        At("2026-01-02T11:56:00Z");
+        Assert.True(LicenseManager.GetStatus().Allowed);
+        At("2026-01-02T11:54:00Z");
+        Assert.Equal(Result.Failure, Cmd("CFXWallDraw"));
+        Has("rollback");
+        At("2026-01-03T00:00:00Z");
+        File.WriteAllText(Path.Combine(Dir, "TalreRen", "licensing", "trial.bin"), "garbage");
+        Assert.Equal(Result.Failure, Cmd("CFXSettings|"));
+        Has("Failed to read trial state");
+    }
 
-        [Fact]
-        public void ToolbarRunsTheChosenCommand()
+    [Fact]
+    public void RegisterImportsOnlyAValidLicenceAndKeepsIt()
+    {
+        At("2026-01-01T00:00:00Z");
+        using (var rsa = new RSACryptoServiceProvider(2048))
         {
-            Assert.Equal(Result.Success, Cmd("CFXToolbar|Help"));
-            Has("CFXWallDraw: ");
-            Assert.Equal(Result.Cancel, Cmd("CFXToolbar|Nope"));
+            RSAParameters key = rsa.ExportParameters(false);
+            LicenseManager.SetTestPublicKeyForTests(key.Modulus, key.Exponent);
+            string file = Path.Combine(Dir, "my.cfalic"), code = LicenseManager.GetStatus().MachineCode;
+            Func<string, string, Result> import = (machine, issued) =>
+            {
+                string body = "version=1\nkey_id=CFA-2026-01\nmachine_code=" + machine + "\nissued_utc=2026-01-01T00:00:00Z\n";
+                File.WriteAllText(file, body.Replace("01T00:00:00Z", issued) + "signature=" + Convert.ToBase64String(rsa.SignData(Encoding.ASCII.GetBytes(body), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)) + "\n");
+                return Cmd("CFXRegister|" + file);
+            };
+            Assert.Equal(Result.Failure, Cmd("CFXRegister|" + file + ".missing"));
+            Has("does not exist");
+            Assert.Equal(Result.Failure, import("CFA1-00000000-00000000-00000000-00000000", "01T00:00:00Z"));
+            Has("another computer");
+            Assert.Equal(Result.Failure, import(code, "02T00:00:00Z"));
+            Has("signature is not valid");
+            Assert.False(LicenseManager.GetStatus().Licensed);
+            Assert.Equal(Result.Success, import(code, "01T00:00:00Z"));
+            File.WriteAllText(file, "version=1\n");
+            Assert.Equal(Result.Failure, Cmd("CFXRegister|" + file));
+            Has("not a license");
+            At("2026-02-01T00:00:00Z");
+            Assert.True(LicenseManager.GetStatus().Licensed);
+            Assert.Equal(Result.Success, Cmd("CFXSettings|"));
         }
+    }
+}
 
-        [Fact]
-        public void SettingsAreSavedAndReadBack()
-        {
-            Assert.Equal(Result.Success, Cmd("CFXSettings|WallHeight|2800|"));
-            Cmd("CFXSettings|");
-            Has("Wall.Height=2800\n");
-            Assert.Equal(Result.Cancel, Cmd("CFXSettings|WallHeight|tall"));
-        }
+public class GeneralCommandTests : HostTest
+{
+    [Fact]
+    public void HelpListsEveryCommand()
+    {
+        Assert.Equal(Result.Success, Cmd("CFXHelp"));
+        Assert.Equal(49, Out.Split('\n').Count(l => l.StartsWith("CFX")));
+    }
+
+    [Fact]
+    public void ToolbarRunsTheChosenCommand()
+    {
+        Assert.Equal(Result.Success, Cmd("CFXToolbar|Help"));
+        Has("CFXWallDraw: ");
+        Assert.Equal(Result.Cancel, Cmd("CFXToolbar|Nope"));
+    }
+
+    [Fact]
+    public void SettingsAreSavedAndReadBack()
+    {
+        Assert.Equal(Result.Success, Cmd("CFXSettings|WallHeight|2800|"));
+        Cmd("CFXSettings|");
+        Has("Wall.Height=2800\n");
+        Assert.Equal(Result.Cancel, Cmd("CFXSettings|WallHeight|tall"));
     }
 }

@@ -53,9 +53,7 @@ namespace Rhino
         {
             var pts = new List<Point3d>();
             while (RhinoGet.GetPoint("Point", pts.Count > 1, out Point3d p) == Result.Success) pts.Add(p);
-            if (pts.Count < 2) return Result.Cancel;
-            doc.Objects.Add(new PolylineCurve(pts), null);
-            return Result.Success;
+            return pts.Count > 1 && doc.Objects.Add(new PolylineCurve(pts), null) != Guid.Empty ? Result.Success : Result.Cancel;
         }
     }
 
@@ -64,9 +62,9 @@ namespace Rhino
         public override string EnglishName => "Delete";
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            if (RhinoGet.GetMultipleObjects("Objects to delete", false, ObjectType.AnyObject, out ObjRef[] refs) != Result.Success) return Result.Cancel;
-            foreach (ObjRef r in refs) doc.Objects.Delete(r.ObjectId, true);
-            return Result.Success;
+            Result r = RhinoGet.GetMultipleObjects("Objects to delete", false, ObjectType.AnyObject, out ObjRef[] refs);
+            foreach (ObjRef o in refs ?? new ObjRef[0]) doc.Objects.Delete(o.ObjectId, true);
+            return r;
         }
     }
 }
@@ -113,10 +111,7 @@ namespace Rhino.DocObjects.Tables
         readonly RhinoDoc doc; readonly List<RhinoObject> list = new List<RhinoObject>(); int last;
         internal ObjectTable(RhinoDoc d) { doc = d; }
         public Guid Add(GeometryBase geometry, ObjectAttributes attributes)
-        {
-            var o = new RhinoObject { Number = ++last, Geometry = geometry, Attributes = attributes?.Duplicate() ?? new ObjectAttributes() };
-            list.Add(o); Tell("added", o); return o.Id;
-        }
+        { var o = new RhinoObject { Number = ++last, Geometry = geometry, Attributes = attributes?.Duplicate() ?? new ObjectAttributes() }; list.Add(o); Tell("added", o); return o.Id; }
         public bool Replace(Guid objectId, GeometryBase geometry) { var o = Find(objectId); if (o != null) { o.Geometry = geometry; Tell("replaced", o); } return o != null; }
         public bool ModifyAttributes(Guid objectId, ObjectAttributes newAttributes, bool quiet)
         { var o = Find(objectId); if (o != null) { o.Attributes = newAttributes.Duplicate(); if (!quiet) Tell("modified", o); } return o != null; }
@@ -149,47 +144,54 @@ namespace Rhino.Input
 {
     public static class RhinoGet
     {
-        static Result Ask(string prompt, bool acceptNothing, out string s)
-        { s = RhinoApp.Ask(prompt); return s == null ? Result.Cancel : s == "" ? (acceptNothing ? Result.Nothing : Result.Cancel) : Result.Success; }
+        // The answer, or null after telling why it is not one; Enter is Nothing where acceptNothing, else a cancel, as is end of input.
+        internal static T Ask<T>(string prompt, bool acceptNothing, Func<string, T> parse, ref Result r) where T : class
+        {
+            string s = RhinoApp.Ask(prompt);
+            T v = string.IsNullOrEmpty(s) ? null : parse(s);
+            r = v != null ? Result.Success : s == "" && acceptNothing ? Result.Nothing : Result.Cancel;
+            if (v == null && !string.IsNullOrEmpty(s)) RhinoApp.WriteLine("Not understood: " + s);
+            return v;
+        }
 
-        static double[] Numbers(string s, char separator) => s.Split(separator).Select(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
+        static double[] Numbers(string s, int min, int max)
+        {
+            double[] v = s.Split(',').Select(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
+            return v.Length < min || v.Length > max || v.Any(double.IsNaN) ? null : v;
+        }
 
         public static Result GetPoint(string prompt, bool acceptNothing, out Point3d point)
         {
-            point = Point3d.Unset;
-            Result r = Ask(prompt + " (x,y,z)", acceptNothing, out string s);
-            double[] v = r == Result.Success ? Numbers(s, ',') : null;
-            if (v == null) return r;
-            if (v.Length < 2 || v.Length > 3 || v.Any(double.IsNaN)) { RhinoApp.WriteLine("Not a point: " + s); return Result.Cancel; }
-            point = new Point3d(v[0], v[1], v.Length > 2 ? v[2] : 0);
+            Result r = Result.Cancel;
+            double[] v = Ask(prompt + " (x,y,z)", acceptNothing, s => Numbers(s, 2, 3), ref r);
+            point = v == null ? Point3d.Unset : new Point3d(v[0], v[1], v.Length > 2 ? v[2] : 0);
             return r;
         }
 
         public static Result GetNumber(string prompt, bool acceptNothing, ref double outputNumber)
         {
-            Result r = Ask(prompt + " <" + outputNumber.ToString(CultureInfo.InvariantCulture) + ">", acceptNothing, out string s);
-            if (r != Result.Success) return r;
-            if (double.IsNaN(Numbers(s, ' ')[0])) { RhinoApp.WriteLine("Not a number: " + s); return Result.Cancel; }
-            outputNumber = Numbers(s, ' ')[0];
+            Result r = Result.Cancel;
+            double[] v = Ask(prompt + " <" + outputNumber.ToString(CultureInfo.InvariantCulture) + ">", acceptNothing, s => Numbers(s, 1, 1), ref r);
+            if (v != null) outputNumber = v[0];
             return r;
         }
 
         public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
         {
-            Result r = Ask(prompt + (string.IsNullOrEmpty(outputString) ? "" : " <" + outputString + ">"), acceptNothing, out string s);
-            if (r == Result.Success) outputString = s;
+            Result r = Result.Cancel;
+            outputString = Ask(prompt + (string.IsNullOrEmpty(outputString) ? "" : " <" + outputString + ">"), acceptNothing, s => s, ref r) ?? outputString;
             return r;
         }
 
         // Object numbers as the host prints them, separated by spaces.
         public static Result GetMultipleObjects(string prompt, bool acceptNothing, ObjectType filter, out ObjRef[] rhObjects)
         {
-            rhObjects = null;
-            Result r = Ask(prompt + " (numbers)", acceptNothing, out string s);
-            if (r != Result.Success) return r;
-            var objs = s.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => int.TryParse(x, out int n) ? RhinoDoc.ActiveDoc.Objects.Find(n) : null).ToList();
-            if (objs.Contains(null)) { RhinoApp.WriteLine("No such object: " + s); return Result.Cancel; }
-            rhObjects = objs.Select(o => new ObjRef(o)).ToArray();
+            Result r = Result.Cancel;
+            rhObjects = Ask(prompt + " (numbers)", acceptNothing, s =>
+            {
+                var objs = s.Split(' ').Select(x => int.TryParse(x, out int n) ? RhinoDoc.ActiveDoc.Objects.Find(n) : null).ToList();
+                return objs.Contains(null) ? null : objs.Select(o => new ObjRef(o)).ToArray();
+            }, ref r);
             return r;
         }
     }
@@ -209,11 +211,10 @@ namespace Rhino.Input.Custom
         public int OptionIndex() => index;
         public GetResult Get()
         {
-            string s = RhinoApp.Ask(prompt + " (" + string.Join(" ", options) + ")");
-            if (string.IsNullOrEmpty(s)) return s == "" && nothing ? GetResult.Nothing : GetResult.Cancel;
+            Result r = Result.Cancel;
+            string s = RhinoGet.Ask(prompt + " (" + string.Join(" ", options) + ")", nothing, x => options.Any(o => o.Equals(x, StringComparison.OrdinalIgnoreCase)) ? x : null, ref r);
             index = options.FindIndex(o => o.Equals(s, StringComparison.OrdinalIgnoreCase)) + 1;
-            if (index == 0) RhinoApp.WriteLine("Unknown option: " + s);
-            return index == 0 ? GetResult.Cancel : GetResult.Option;
+            return r == Result.Success ? GetResult.Option : r == Result.Nothing ? GetResult.Nothing : GetResult.Cancel;
         }
     }
 }

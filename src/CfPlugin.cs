@@ -1,12 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
-using Rhino;
-using Rhino.Commands;
-using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.PlugIns;
 using Rhino.UI;
@@ -20,26 +12,26 @@ public partial class CfPlugin : PlugIn
 {
     static readonly Dictionary<string, (string Help, Func<RhinoDoc, Result> Go)> Commands = new Dictionary<string, (string, Func<RhinoDoc, Result>)>
     {
-        { "CFXToolbar", ("Choose any command from one list", Toolbar) },
-        { "CFXHelp", ("List the commands", Help) },
-        { "CFXSettings", ("Change the default sizes", Settings) },
-        { "CFXRegister", ("Show the licence status and import a licence file", Register) },
+        { "CFXToolbar", ("All commands in one list", Toolbar) },
+        { "CFXHelp", ("This list", Help) },
+        { "CFXSettings", ("Default sizes", Settings) },
+        { "CFXRegister", ("Licence status and import", Register) },
         { "CFXLayerStd", ("Create the standard layers", LayerStd) },
-        { "CFXLayerLang", ("Switch standard layer names between English and Chinese", LayerLang) },
-        { "CFXLayerMatch", ("Move elements to their standard layer", LayerMatch) },
-        { "CFXLayerMgr", ("List, show, hide, lock and unlock layers", LayerMgr) },
-        { "CFXMaterialMgr", ("List, add and delete materials", MaterialMgr) },
+        { "CFXLayerLang", ("Layer names English/Chinese", LayerLang) },
+        { "CFXLayerMatch", ("Elements to their layers", LayerMatch) },
+        { "CFXLayerMgr", ("List, show, hide, lock layers", LayerMgr) },
+        { "CFXMaterialMgr", ("List, add, delete materials", MaterialMgr) },
         { "CFXPaint", ("Give objects a material", Paint) },
-        { "CFXPurge", ("Delete empty layers and unused materials", Purge) },
-        { "CFXAxisDraw", ("Draw a labelled axis", AxisDraw) },
+        { "CFXPurge", ("Delete unused layers, materials", Purge) },
+        { "CFXAxisDraw", ("Draw an axis", AxisDraw) },
         { "CFXAxisEdit", ("Relabel an axis", AxisEdit) },
-        { "CFXRefLine", ("Draw an offset reference line", RefLine) },
-        { "CFXWallDraw", ("Draw walls through points", d => Draw(d, "Wall", 2, int.MaxValue, 2)) },
-        { "CFXWallFromGrid", ("Walls along axes", WallFromGrid) },
-        { "CFXWallOutline", ("Walls along a polyline", WallOutline) },
+        { "CFXRefLine", ("Offset reference line", RefLine) },
+        { "CFXWallDraw", ("Draw walls", d => Draw(d, "Wall", 2, int.MaxValue, 2)) },
+        { "CFXWallFromGrid", ("Walls on axes", WallFromGrid) },
+        { "CFXWallOutline", ("Walls on a polyline", WallOutline) },
         { "CFXWallEdit", ("Edit a wall", d => Edit(d, "Wall")) },
-        { "CFXWallJoin", ("Meet two walls at their crossing", WallJoin) },
-        { "CFXColumnDraw", ("Columns at points", d => Draw(d, "Column", 1, int.MaxValue, 1)) },
+        { "CFXWallJoin", ("Join two walls", WallJoin) },
+        { "CFXColumnDraw", ("Draw columns", d => Draw(d, "Column", 1, int.MaxValue, 1)) },
         { "CFXColumnEdit", ("Edit a column", d => Edit(d, "Column")) },
         { "CFXBeamDraw", ("Draw a beam", d => Draw(d, "Beam", 2, 2, 0)) },
         { "CFXBeamEdit", ("Edit a beam", d => Edit(d, "Beam")) },
@@ -53,22 +45,22 @@ public partial class CfPlugin : PlugIn
         { "CFXStairEdit", ("Edit a stair", d => Edit(d, "Stair")) },
         { "CFXCurtainDraw", ("Draw a curtain wall", d => Draw(d, "Curtain", 2, 2, 0)) },
         { "CFXCurtainEdit", ("Edit a curtain wall", d => Edit(d, "Curtain")) },
-        { "CFXOpeningDraw", ("Put an opening in a wall", d => InsertDraw(d, "Opening")) },
-        { "CFXDoorDraw", ("Put a door in a wall", d => InsertDraw(d, "Door")) },
+        { "CFXOpeningDraw", ("Openings in a wall", d => InsertDraw(d, "Opening")) },
+        { "CFXDoorDraw", ("Doors in a wall", d => InsertDraw(d, "Door")) },
         { "CFXDoorEdit", ("Edit a door", d => Edit(d, "Door")) },
-        { "CFXDoorCurve", ("Door from a curve on a wall", d => CurveInsert(d, "Door")) },
-        { "CFXWindowDraw", ("Put a window in a wall", d => InsertDraw(d, "Window")) },
+        { "CFXDoorCurve", ("Door from a curve", d => CurveInsert(d, "Door")) },
+        { "CFXWindowDraw", ("Windows in a wall", d => InsertDraw(d, "Window")) },
         { "CFXWindowEdit", ("Edit a window", d => Edit(d, "Window")) },
-        { "CFXWindowCurve", ("Window from a curve on a wall", d => CurveInsert(d, "Window")) },
-        { "CFXPrecisionWindow", ("Window at a typed distance and size", PrecisionWindow) },
-        { "CFXEdgeEdit", ("Move an edge of a slab or space", Later) },
-        { "CFXSpaceCreate", ("Create a named space", Later) },
-        { "CFXMoveArray", ("Copy objects along a vector", Later) },
-        { "CFXInfo", ("Show an element's data and measures", Later) },
-        { "CFXSchedule", ("Table of elements per kind, and CSV", Later) },
-        { "CFXSection", ("Plan section at a height", Later) },
-        { "CFXExportIFC", ("Export the elements to IFC4", Later) },
-        { "CFXRepair", ("Rebuild every element from its data", Later) },
+        { "CFXWindowCurve", ("Window from a curve", d => CurveInsert(d, "Window")) },
+        { "CFXPrecisionWindow", ("Window by typed sizes", PrecisionWindow) },
+        { "CFXEdgeEdit", ("Move a slab or space edge", EdgeEdit) },
+        { "CFXSpaceCreate", ("Create a space", SpaceCreate) },
+        { "CFXMoveArray", ("Copy along a vector", MoveArray) },
+        { "CFXInfo", ("Element data and measures", Info) },
+        { "CFXSchedule", ("Table per kind, CSV", Schedule) },
+        { "CFXSection", ("Plan section at a height", Section) },
+        { "CFXExportIFC", ("Export IFC4", ExportIFC) },
+        { "CFXRepair", ("Rebuild all elements", Repair) },
     };
 
     /// <summary>The licence boundary and the dispatcher of all commands; CFXRegister and CFXHelp run whatever the status.</summary>
@@ -89,8 +81,6 @@ public partial class CfPlugin : PlugIn
         }
         catch (Exception ex) { RhinoApp.WriteLine(ex.Message); return Result.Failure; }
     }
-
-    static Result Later(RhinoDoc doc) { RhinoApp.WriteLine("Not available yet."); return Result.Nothing; }
 
     internal static string F(double v) { return Math.Round(v, 3).ToString(CultureInfo.InvariantCulture); }
 

@@ -1,11 +1,4 @@
-using System.Collections.Generic;
-using System.Linq;
-using Rhino;
-using Rhino.Commands;
 using Rhino.DocObjects;
-using Rhino.Geometry;
-using Rhino.Input;
-
 namespace TalreRen;
 
 /// <summary>Doors, windows and openings: inserts hosted by a wall, which is rebuilt in pieces around their holes.</summary>

@@ -1,10 +1,5 @@
-using System;
-using System.Drawing;
-using System.Linq;
-using Rhino;
-using Rhino.Commands;
 using Rhino.DocObjects;
-using Rhino.Input;
+using System.Drawing;
 
 namespace TalreRen;
 

@@ -1,13 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Linq;
-using Rhino;
-using Rhino.Commands;
 using Rhino.DocObjects;
-using Rhino.Geometry;
-using Rhino.Input;
-
 namespace TalreRen;
 
 /// <summary>The element model: an element is one document object whose user strings hold its kind (CFX.Type), its points (CFX.Path),
@@ -197,21 +188,8 @@ public partial class CfPlugin
     static Result Edit(RhinoDoc doc, string kind) => Change(doc, Pick("Pick a " + kind, 1, kind)?[0],
         a => Params(kind).All(p => { double v = Get(a, p); bool ok = RhinoGet.GetNumber(p, true, ref v) != Result.Cancel; Set(a, p, v); return ok; }));
 
-    static Result AxisDraw(RhinoDoc doc) => Draw(doc, "Axis", 2, 2, 0, (a, p) =>
-    {
-        string label = (doc.Objects.Count(o => Kind(o.Attributes) == "Axis") + 1).ToString();
-        bool ok = RhinoGet.GetString("Label", true, ref label) != Result.Cancel;
-        a.Name = label;
-        return ok;
-    });
-
-    static Result AxisEdit(RhinoDoc doc) => Change(doc, Pick("Pick an axis", 1, "Axis")?[0], a =>
-    {
-        string label = a.Name;
-        bool ok = RhinoGet.GetString("Label", false, ref label) == Result.Success;
-        a.Name = label;
-        return ok;
-    });
+    static Result AxisDraw(RhinoDoc doc) => Draw(doc, "Axis", 2, 2, 0, (a, p) => AskName(a, "Label", (doc.Objects.Count(o => Kind(o.Attributes) == "Axis") + 1).ToString()));
+    static Result AxisEdit(RhinoDoc doc) => Change(doc, Pick("Pick an axis", 1, "Axis")?[0], a => AskName(a, "Label", a.Name));
 
     static Result RefLine(RhinoDoc doc) => Draw(doc, "RefLine", 2, 2, 0, (a, p) =>
     {

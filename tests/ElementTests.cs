@@ -1,9 +1,4 @@
-using System.Linq;
-using Rhino.Commands;
 using Rhino.DocObjects;
-using Rhino.Geometry;
-using Xunit;
-
 namespace TalreRen.Tests;
 
 public class ElementTests : HostTest
@@ -11,16 +6,16 @@ public class ElementTests : HostTest
     RhinoObject Obj(int i) => Doc.Objects.ElementAt(i - 1);
 
     [Theory]
-    [InlineData("CFXWallDraw", "0,0|5000,0|5000,4000|", "added #1 Brep [Wall] 0,-100,0 - 5000,100,3000|added #2 Brep [Wall] 4900,0,0 - 5100,4000,3000")]
-    [InlineData("CFXColumnDraw", "0,0|4000,0,500|", "#1 Brep [Column] -200,-200,0 - 200,200,3000|#2 Brep [Column] 3800,-200,500 - 4200,200,3500")]
-    [InlineData("CFXBeamDraw", "0,0,3000|4000,0,3000", "#1 Brep [Beam] 0,-100,2500 - 4000,100,3000")]
-    [InlineData("CFXSlabDraw", "0,0|5000,0|5000,4000|0,4000|", "#1 Brep [Slab] 0,0,-120 - 5000,4000,0")]
-    [InlineData("CFXRoofDraw", "0,0,3000|6000,4000,3000", "#1 Brep [Roof] 0,0,3000 - 6000,4000,4154.7005")]
-    [InlineData("CFXRailingDraw", "0,0|2500,0|2500,1000|", "#1 Brep [Railing] -25,-25,0 - 2525,1025,1100")]
-    [InlineData("CFXStairDraw", "0,0|3000,0", "#1 Brep [Stair] 0,-600,0 - 3000,600,3000")]
-    [InlineData("CFXCurtainDraw", "0,0|3000,0", "#1 Brep [Curtain Wall] 0,-25,0 - 3000,25,3000")]
-    [InlineData("CFXRefLine", "0,0|1000,0|500", "#1 Curve [Reference] 0,500,0 - 1000,500,0")]
-    [InlineData("CFXAxisDraw", "0,0|0,6000|", "#1 Curve [Axis] 0,0,0 - 0,6000,0")]
+    [InlineData("CFXWallDraw", "0,0|5000,0|5000,4000|", "[Wall] 0,-100,0 - 5000,100,3000|[Wall] 4900,0,0 - 5100,4000,3000")]
+    [InlineData("CFXColumnDraw", "0,0|4000,0,500|", "[Column] -200,-200,0 - 200,200,3000|[Column] 3800,-200,500 - 4200,200,3500")]
+    [InlineData("CFXBeamDraw", "0,0,3000|4000,0,3000", "[Beam] 0,-100,2500 - 4000,100,3000")]
+    [InlineData("CFXSlabDraw", "0,0|5000,0|5000,4000|0,4000|", "[Slab] 0,0,-120 - 5000,4000,0")]
+    [InlineData("CFXRoofDraw", "0,0,3000|6000,4000,3000", "[Roof] 0,0,3000 - 6000,4000,4154.7005")]
+    [InlineData("CFXRailingDraw", "0,0|2500,0|2500,1000|", "[Railing] -25,-25,0 - 2525,1025,1100")]
+    [InlineData("CFXStairDraw", "0,0|3000,0", "[Stair] 0,-600,0 - 3000,600,3000")]
+    [InlineData("CFXCurtainDraw", "0,0|3000,0", "[Curtain Wall] 0,-25,0 - 3000,25,3000")]
+    [InlineData("CFXRefLine", "0,0|1000,0|500", "[Reference] 0,500,0 - 1000,500,0")]
+    [InlineData("CFXAxisDraw", "0,0|0,6000|", "[Axis] 0,0,0 - 0,6000,0")]
     public void DrawAddsElementsOfTheRightSizeOnTheirLayer(string command, string input, string expected)
     {
         Assert.Equal(Result.Success, Cmd(command + "|" + input));
@@ -28,26 +23,24 @@ public class ElementTests : HostTest
     }
 
     [Theory]
-    [InlineData("CFXWallEdit", "CFXWallDraw", "0,0|5000,0|", "300|2800", "#1 Brep [Wall] 0,-150,0 - 5000,150,2800")]
-    [InlineData("CFXColumnEdit", "CFXColumnDraw", "0,0|", "600||", "#1 Brep [Column] -300,-200,0 - 300,200,3000")]
-    [InlineData("CFXBeamEdit", "CFXBeamDraw", "0,0,3000|4000,0,3000", "|700", "#1 Brep [Beam] 0,-100,2300 - 4000,100,3000")]
-    [InlineData("CFXSlabEdit", "CFXSlabDraw", "0,0|5000,0|5000,4000|", "250", "#1 Brep [Slab] 0,0,-250 - 5000,4000,0")]
-    [InlineData("CFXRoofEdit", "CFXRoofDraw", "0,0,3000|6000,4000,3000", "45", "#1 Brep [Roof] 0,0,3000 - 6000,4000,5000")]
-    [InlineData("CFXRailingEdit", "CFXRailingDraw", "0,0|2500,0|", "900|", "#1 Brep [Railing] -25,-25,0 - 2525,25,900")]
-    [InlineData("CFXStairEdit", "CFXStairDraw", "0,0|3000,0", "1000|2000|", "#1 Brep [Stair] 0,-500,0 - 3000,500,2000")]
-    [InlineData("CFXCurtainEdit", "CFXCurtainDraw", "0,0|3000,0", "2000|", "#1 Brep [Curtain Wall] 0,-25,0 - 3000,25,2000")]
-    public void EditChangesAParameterAndTheGeometryFollows(string edit, string draw, string input, string answers, string expected)
+    [InlineData("CFXWall", "0,0|5000,0|", "300|2800", "[Wall] 0,-150,0 - 5000,150,2800")]
+    [InlineData("CFXColumn", "0,0|", "600||", "[Column] -300,-200,0 - 300,200,3000")]
+    [InlineData("CFXBeam", "0,0,3000|4000,0,3000", "|700", "[Beam] 0,-100,2300 - 4000,100,3000")]
+    [InlineData("CFXSlab", "0,0|5000,0|5000,4000|", "250", "[Slab] 0,0,-250 - 5000,4000,0")]
+    [InlineData("CFXRoof", "0,0,3000|6000,4000,3000", "45", "[Roof] 0,0,3000 - 6000,4000,5000")]
+    [InlineData("CFXRailing", "0,0|2500,0|", "900|", "[Railing] -25,-25,0 - 2525,25,900")]
+    [InlineData("CFXStair", "0,0|3000,0", "1000|2000|", "[Stair] 0,-500,0 - 3000,500,2000")]
+    [InlineData("CFXCurtain", "0,0|3000,0", "2000|", "[Curtain Wall] 0,-25,0 - 3000,25,2000")]
+    public void EditChangesAParameterAndTheGeometryFollows(string kind, string input, string answers, string expected)
     {
-        Cmd(draw + "|" + input);
-        Assert.Equal(Result.Success, Cmd(edit + "|1|" + answers));
-        Has("replaced " + expected);
+        Assert.Equal(Result.Success, Cmd(kind + "Draw|" + input, kind + "Edit|1|" + answers));
+        Has("replaced #1 Brep " + expected);
     }
 
     [Fact]
     public void EditOfAnotherKindIsToldAndChangesNothing()
     {
-        Cmd("CFXColumnDraw|0,0|");
-        Assert.Equal(Result.Cancel, Cmd("CFXWallEdit|1|300"));
+        Assert.Equal(Result.Cancel, Cmd("CFXColumnDraw|0,0|", "CFXWallEdit|1|300"));
         Has("Wrong pick: needs 1 × Wall");
         Assert.Equal(400, CfPlugin.Get(Obj(1).Attributes, "Width"));
     }
@@ -55,8 +48,7 @@ public class ElementTests : HostTest
     [Fact]
     public void AxisLabelsDefaultToTheNextNumberAndAxisEditRelabels()
     {
-        Cmd("CFXAxisDraw|0,0|0,6000|");
-        Cmd("CFXAxisDraw|1000,0|1000,6000|");
+        Cmd("CFXAxisDraw|0,0|0,6000|", "CFXAxisDraw|1000,0|1000,6000|");
         Has("Label <2>: ");
         Assert.Equal(Result.Success, Cmd("CFXAxisEdit|1|A"));
         Assert.Equal(new[] { "A", "2" }, Doc.Objects.Select(o => o.Attributes.Name));
@@ -65,24 +57,19 @@ public class ElementTests : HostTest
     [Fact]
     public void WallsFromGridAndOutline()
     {
-        Cmd("CFXAxisDraw|0,0|0,6000|");
-        Cmd("CFXAxisDraw|4000,0|4000,6000|");
-        Assert.Equal(Result.Success, Cmd("CFXWallFromGrid|1 2"));
-        Has("#3 Brep [Wall] -100,0,0 - 100,6000,3000", "#4 Brep [Wall] 3900,0,0 - 4100,6000,3000");
+        Assert.Equal(Result.Success, Cmd("CFXAxisDraw|0,0|0,6000|", "CFXAxisDraw|4000,0|4000,6000|", "CFXWallFromGrid|1 2"));
+        Has("[Wall] -100,0,0 - 100,6000,3000", "[Wall] 3900,0,0 - 4100,6000,3000");
         Assert.Equal(Result.Cancel, Cmd("CFXWallFromGrid|3"));
         Doc.Objects.Add(new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(4000, 0, 0), new Point3d(4000, 3000, 0) }), null);
         Assert.Equal(Result.Success, Cmd("CFXWallOutline|5"));
-        Has("#6 Brep [Wall] 0,-100,0 - 4000,100,3000", "#7 Brep [Wall] 3900,0,0 - 4100,3000,3000");
+        Has("[Wall] 0,-100,0 - 4000,100,3000", "[Wall] 3900,0,0 - 4100,3000,3000");
     }
 
     [Fact]
     public void WallJoinMeetsAtTheCrossingAndRefusesParallelWalls()
     {
-        Cmd("CFXWallDraw|0,5000|3000,5000|");
-        Cmd("CFXWallDraw|6000,1000|6000,8000|");
-        Cmd("CFXWallDraw|0,0|3000,0|");
-        Assert.Equal(Result.Success, Cmd("CFXWallJoin|1 2"));
-        Has("#1 Brep [Wall] 0,4900,0 - 6000,5100,3000", "#2 Brep [Wall] 5900,1000,0 - 6100,5000,3000");
+        Assert.Equal(Result.Success, Cmd("CFXWallDraw|0,5000|3000,5000|", "CFXWallDraw|6000,1000|6000,8000|", "CFXWallDraw|0,0|3000,0|", "CFXWallJoin|1 2"));
+        Has("[Wall] 0,4900,0 - 6000,5100,3000", "[Wall] 5900,1000,0 - 6100,5000,3000");
         Assert.Equal(Result.Failure, Cmd("CFXWallJoin|1 3"));
         Has("Parallel");
     }
@@ -100,9 +87,7 @@ public class ElementTests : HostTest
     [Fact]
     public void BuilderRules()
     {
-        Cmd("CFXStairDraw|0,0|3000,0");
-        Cmd("CFXSettings|StairRiser|150|");
-        Cmd("CFXStairDraw|0,0|3000,0");
+        Cmd("CFXStairDraw|0,0|3000,0", "CFXSettings|StairRiser|150|", "CFXStairDraw|0,0|3000,0");
         Assert.Equal(new[] { 18, 20 }, Doc.Objects.Select(o => CfPlugin.Prisms(Doc, o.Attributes, o.Id).Count));
         Cmd("CFXSlabDraw|0,0|0,4000|5000,4000|");
         Assert.Equal(new Point3d(5000, 4000, 0), CfPlugin.Path(Obj(3).Attributes)[0]);

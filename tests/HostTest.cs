@@ -1,10 +1,3 @@
-using System;
-using System.IO;
-using Rhino;
-using Rhino.Commands;
-using TalreRen.Licensing;
-using Xunit;
-
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TalreRen.Tests;
@@ -18,16 +11,20 @@ public abstract class HostTest : IDisposable
     protected HostTest() { Environment.SetEnvironmentVariable("APPDATA", Dir); LicenseManager.ResetForTests(); }
     public void Dispose() => LicenseManager.ResetForTests();
 
-    // "CFXWallDraw|0,0|5000,0|": the command, then one answer per prompt ("" is Enter).
-    protected Result Cmd(string line)
+    // Runs each "CFXWallDraw|0,0|5000,0|": the command, then one answer per prompt ("" is Enter); Out and the result are the last one's.
+    protected Result Cmd(params string[] lines)
     {
+        Result r = Result.Nothing;
         TextWriter old = Console.Out;
-        var o = new StringWriter();
-        Console.SetOut(o);
-        string[] parts = line.Split('|');
-        Console.SetIn(new StringReader(string.Join("\n", parts, 1, parts.Length - 1) + "\n"));
-        try { return CfPlugin.Run(parts[0]); }
-        finally { Console.SetOut(old); Out = o.ToString(); }
+        foreach (string[] parts in lines.Select(l => l.Split('|')))
+        {
+            var o = new StringWriter();
+            Console.SetOut(o);
+            Console.SetIn(new StringReader(string.Join("\n", parts, 1, parts.Length - 1) + "\n"));
+            try { r = CfPlugin.Run(parts[0]); }
+            finally { Console.SetOut(old); Out = o.ToString(); }
+        }
+        return r;
     }
     protected void Has(params string[] parts) { foreach (string p in parts) Assert.Contains(p, Out); }
 }

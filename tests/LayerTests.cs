@@ -1,9 +1,4 @@
-using System.Linq;
-using Rhino.Commands;
 using Rhino.DocObjects;
-using Rhino.Geometry;
-using Xunit;
-
 namespace TalreRen.Tests;
 
 public class LayerTests : HostTest
@@ -23,8 +18,7 @@ public class LayerTests : HostTest
     [Fact]
     public void LayerLangRenamesAndIsKeptForTheNextRun()
     {
-        Cmd("CFXLayerStd");
-        Cmd("CFXLayerLang");
+        Cmd("CFXLayerStd", "CFXLayerLang");
         Assert.True(Layer("墙体") && !Layer("Wall"));
         Doc = Rhino.RhinoDoc.ActiveDoc = new Rhino.RhinoDoc();
         Cmd("CFXLayerStd");
@@ -36,13 +30,9 @@ public class LayerTests : HostTest
     {
         Cmd("CFXLayerStd");
         Line("Wall");
-        Cmd("CFXLayerMgr|Hide|Wall");
-        Cmd("CFXLayerMgr|Lock|Wall");
-        Cmd("CFXLayerMgr|List");
+        Cmd("CFXLayerMgr|Hide|Wall", "CFXLayerMgr|Lock|Wall", "CFXLayerMgr|List");
         Has("Wall: 1 objects, hidden, locked");
-        Cmd("CFXLayerMgr|Show|Wall");
-        Cmd("CFXLayerMgr|Unlock|Wall");
-        Cmd("CFXLayerMgr|List");
+        Cmd("CFXLayerMgr|Show|Wall", "CFXLayerMgr|Unlock|Wall", "CFXLayerMgr|List");
         Has("Wall: 1 objects\n");
     }
 
@@ -50,8 +40,7 @@ public class LayerTests : HostTest
     public void MaterialMgrAddsListsAndDeletes()
     {
         Assert.Equal(Result.Success, Cmd("CFXMaterialMgr|Add|Brick|200,80,60"));
-        Cmd("CFXMaterialMgr|Add|Glass|0,0,255");
-        Assert.Equal(Result.Success, Cmd("CFXMaterialMgr|Delete|Glass"));
+        Assert.Equal(Result.Success, Cmd("CFXMaterialMgr|Add|Glass|0,0,255", "CFXMaterialMgr|Delete|Glass"));
         Cmd("CFXMaterialMgr|List");
         Assert.Equal("Brick: 200,80,60, used by 0", Out.Split('\n')[1]);
     }
@@ -60,8 +49,7 @@ public class LayerTests : HostTest
     public void PaintGivesMaterialAndColour()
     {
         Line();
-        Cmd("CFXMaterialMgr|Add|Brick|200,80,60");
-        Assert.Equal(Result.Success, Cmd("CFXPaint|1|Brick"));
+        Assert.Equal(Result.Success, Cmd("CFXMaterialMgr|Add|Brick|200,80,60", "CFXPaint|1|Brick"));
         ObjectAttributes a = Doc.Objects.First().Attributes;
         Assert.True(a.MaterialIndex == 0 && a.ObjectColor.R == 200 && a.ColorSource == ObjectColorSource.ColorFromObject);
     }
@@ -69,8 +57,7 @@ public class LayerTests : HostTest
     [Fact]
     public void PurgeDeletesEmptyLayersAndUnusedMaterials()
     {
-        Cmd("CFXLayerStd");
-        Cmd("CFXMaterialMgr|Add|Brick|1,2,3");
+        Cmd("CFXLayerStd", "CFXMaterialMgr|Add|Brick|1,2,3");
         Line("Wall");
         Cmd("CFXPurge");
         Has("14 layers and 1 materials purged");
@@ -81,9 +68,7 @@ public class LayerTests : HostTest
     public void UnknownNamesDuplicatesAndMaterialsInUseAreRefused()
     {
         Line();
-        Cmd("CFXMaterialMgr|Add|Brick|1,2,3");
-        Cmd("CFXPaint|1|Brick");
-        Assert.Equal(Result.Failure, Cmd("CFXLayerMgr|Hide|Nope"));
+        Assert.Equal(Result.Failure, Cmd("CFXMaterialMgr|Add|Brick|1,2,3", "CFXPaint|1|Brick", "CFXLayerMgr|Hide|Nope"));
         Assert.Equal(Result.Failure, Cmd("CFXMaterialMgr|Add|Brick|1,2,3"));
         Assert.Equal(Result.Failure, Cmd("CFXMaterialMgr|Delete|Brick"));
         Assert.Equal(Result.Failure, Cmd("CFXPaint|1|Nope"));

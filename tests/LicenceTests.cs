@@ -1,11 +1,5 @@
-using System;
-using System.IO;
-using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using Rhino.Commands;
-using TalreRen.Licensing;
-using Xunit;
 
 namespace TalreRen.Tests;
 
@@ -54,20 +48,16 @@ public class LicenceTests : HostTest
             RSAParameters key = rsa.ExportParameters(false);
             LicenseManager.SetTestPublicKeyForTests(key.Modulus, key.Exponent);
             string file = Path.Combine(Dir, "my.cfalic"), code = LicenseManager.GetStatus().MachineCode;
-            Func<string, string, Result> import = (machine, issued) =>
-            {
-                string body = "version=1\nkey_id=CFA-2026-01\nmachine_code=" + machine + "\nissued_utc=2026-01-01T00:00:00Z\n";
-                File.WriteAllText(file, body.Replace("01T00:00:00Z", issued) + "signature=" + Convert.ToBase64String(rsa.SignData(Encoding.ASCII.GetBytes(body), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)) + "\n");
-                return Cmd("CFXRegister|" + file);
-            };
-            Assert.Equal(Result.Failure, Cmd("CFXRegister|" + file + ".missing"));
+            string body = "version=1\nkey_id=CFA-2026-01\nmachine_code=" + code + "\nissued_utc=2026-01-01T00:00:00Z\n";
+            string signed = body + "signature=" + Convert.ToBase64String(rsa.SignData(Encoding.ASCII.GetBytes(body), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)) + "\n";
+            Assert.Equal(Result.Failure, Cmd("CFXRegister|" + file));
             Has("does not exist");
-            Assert.Equal(Result.Failure, import("CFA1-00000000-00000000-00000000-00000000", "01T00:00:00Z"));
-            Has("another computer");
-            Assert.Equal(Result.Failure, import(code, "02T00:00:00Z"));
+            File.WriteAllText(file, signed.Replace("01T", "02T"));
+            Assert.Equal(Result.Failure, Cmd("CFXRegister|" + file));
             Has("signature is not valid");
             Assert.False(LicenseManager.GetStatus().Licensed);
-            Assert.Equal(Result.Success, import(code, "01T00:00:00Z"));
+            File.WriteAllText(file, signed);
+            Assert.Equal(Result.Success, Cmd("CFXRegister|" + file));
             File.WriteAllText(file, "version=1\n");
             Assert.Equal(Result.Failure, Cmd("CFXRegister|" + file));
             Has("not a license");

@@ -1,16 +1,9 @@
 // A plain stand-in for the host program Rhino (not Rhino itself): only the members TalreRen calls,
 // in Rhino's own namespaces, and the host's start. Geometry types come from the Rhino3dm package.
-using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Linq;
 using System.Reflection;
-using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.DocObjects.Tables;
-using Rhino.Geometry;
-using Rhino.Input;
 
 namespace Rhino
 {
@@ -46,6 +39,7 @@ namespace Rhino
         }
     }
 
+    // Rhino's own Polyline and Delete commands, to draw the curves that some commands pick and to delete objects.
     class PolylineCommand : Command
     {
         public override string EnglishName => "Polyline";
@@ -61,11 +55,7 @@ namespace Rhino
     {
         public override string EnglishName => "Delete";
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
-        {
-            Result r = RhinoGet.GetMultipleObjects("Objects to delete", false, ObjectType.AnyObject, out ObjRef[] refs);
-            foreach (ObjRef o in refs ?? new ObjRef[0]) doc.Objects.Delete(o.ObjectId, true);
-            return r;
-        }
+            => RhinoGet.GetMultipleObjects("Objects to delete", false, ObjectType.AnyObject, out ObjRef[] refs) == Result.Success && refs.All(o => doc.Objects.Delete(o.ObjectId, true)) ? Result.Success : Result.Cancel;
     }
 }
 
@@ -134,7 +124,7 @@ namespace Rhino.DocObjects.Tables
         public int Add(T item) { list.Add(item); return list.Count - 1; }
         public int Find(string name, bool ignoreDeleted) => list.FindIndex(x => x != null && x.Name == name);
         public bool Delete(int index, bool quiet) => DeleteAt(index);
-        public bool DeleteAt(int index) { bool ok = this[index] != null && (index > 0 || typeof(T) != typeof(Layer)); if (ok) list[index] = null; return ok; }
+        public bool DeleteAt(int index) => this[index] != null && (index > 0 || typeof(T) != typeof(Layer)) && (list[index] = null) == null;
         public IEnumerator<T> GetEnumerator() => list.Where(x => x != null).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

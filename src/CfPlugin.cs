@@ -67,11 +67,7 @@ public partial class CfPlugin : PlugIn
     public static Result Run(string name)
     {
         LicenseStatus status = LicenseManager.GetStatus();
-        if (!status.Allowed && name != "CFXRegister" && name != "CFXHelp")
-        {
-            Dialogs.ShowMessage(status.Message, "TalreRen");
-            return Result.Failure;
-        }
+        if (!status.Allowed && name != "CFXRegister" && name != "CFXHelp") { Dialogs.ShowMessage(status.Message, "TalreRen"); return Result.Failure; }
         RhinoDoc doc = RhinoDoc.ActiveDoc;
         try
         {
@@ -82,7 +78,7 @@ public partial class CfPlugin : PlugIn
         catch (Exception ex) { RhinoApp.WriteLine(ex.Message); return Result.Failure; }
     }
 
-    internal static string F(double v) { return Math.Round(v, 3).ToString(CultureInfo.InvariantCulture); }
+    internal static string F(double v) => Math.Round(v, 3).ToString(CultureInfo.InvariantCulture);
 
     /// <summary>Index of the option chosen; -1 for Enter, -2 for cancel.</summary>
     internal static int Choose(string prompt, IEnumerable<string> options)
@@ -128,8 +124,7 @@ public partial class CfPlugin : PlugIn
     static Result Register(RhinoDoc doc)
     {
         LicenseStatus status = LicenseManager.GetStatus();
-        RhinoApp.WriteLine(status.Message);
-        RhinoApp.WriteLine("Machine code: " + status.MachineCode);
+        RhinoApp.WriteLine(status.Message + "\nMachine code: " + status.MachineCode);
         string path = null;
         if (RhinoGet.GetString("License file to import (Enter skips)", true, ref path) != Result.Success) return Result.Nothing;
         LicenseImportResult r = LicenseManager.ImportLicense(path);
@@ -144,15 +139,8 @@ static class Cfg
     const string Defaults = "Wall.Thickness=200 Wall.Height=3000 Column.Width=400 Column.Depth=400 Column.Height=3000 Beam.Width=200 Beam.Depth=500 Slab.Thickness=120 Roof.Slope=30 Railing.Height=1100 Railing.Spacing=1000 Stair.Width=1200 Stair.Height=3000 Stair.Riser=175 Curtain.Height=3000 Curtain.Spacing=1500 Door.Width=900 Door.Height=2100 Window.Width=1200 Window.Height=1500 Window.Sill=900 Opening.Width=1000 Opening.Height=2100 Opening.Sill=0 RefLine.Offset=0";
     internal static readonly string[] Keys = Defaults.Split(' ').Select(d => d.Split('=')[0]).ToArray();
 
-    static string FilePath
-    {
-        get
-        {
-            string appData = Environment.GetEnvironmentVariable("APPDATA");
-            if (string.IsNullOrEmpty(appData)) appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            return Path.Combine(Path.Combine(appData, "TalreRen"), "settings.txt");
-        }
-    }
+    // APPDATA, else the per-user application data folder, as the licensing folder's root.
+    static string FilePath => Path.Combine(Environment.GetEnvironmentVariable("APPDATA") is string d && d != "" ? d : Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalreRen", "settings.txt");
 
     internal static Dictionary<string, double> Load()
     {
@@ -168,6 +156,6 @@ static class Cfg
     internal static void Save(Dictionary<string, double> s)
     {
         Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-        File.WriteAllLines(FilePath, s.Select(kv => kv.Key + "=" + kv.Value.ToString("R", CultureInfo.InvariantCulture)));
+        File.WriteAllLines(FilePath, s.Select(kv => kv.Key + "=" + CfPlugin.F(kv.Value)));
     }
 }

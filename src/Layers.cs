@@ -38,17 +38,12 @@ public partial class CfPlugin
         s["Layer.Chinese"] = 1 - from;
         Cfg.Save(s);
         for (int i = 0; i < Kinds.Length; i++)
-        {
-            Layer layer = doc.Layers[doc.Layers.Find(LayerNames[from][i], true)];
-            if (layer is null) continue;
-            layer.Name = LayerNames[1 - from][i];
-            n++;
-        }
+            if (doc.Layers[doc.Layers.Find(LayerNames[from][i], true)] is Layer layer) { layer.Name = LayerNames[1 - from][i]; n++; }
         RhinoApp.WriteLine("Layer language: " + (from == 0 ? "Chinese" : "English") + "; " + n + " layers renamed.");
         return Result.Success;
     }
 
-    static int Users(RhinoDoc doc, int index, bool material) { return doc.Objects.Count(o => (material ? o.Attributes.MaterialIndex : o.Attributes.LayerIndex) == index); }
+    static int Users(RhinoDoc doc, int index, bool material) => doc.Objects.Count(o => (material ? o.Attributes.MaterialIndex : o.Attributes.LayerIndex) == index);
 
     static Result LayerMgr(RhinoDoc doc)
     {
@@ -95,18 +90,18 @@ public partial class CfPlugin
     static Result Paint(RhinoDoc doc)
     {
         string name = null;
-        if (RhinoGet.GetMultipleObjects("Objects to paint", false, ObjectType.AnyObject, out ObjRef[] refs) != Result.Success ||
-            RhinoGet.GetString("Material name", false, ref name) != Result.Success) return Result.Cancel;
+        List<RhinoObject> objs = Pick("Objects to paint", 0);
+        if (objs == null || RhinoGet.GetString("Material name", false, ref name) != Result.Success) return Result.Cancel;
         int k = doc.Materials.Find(name, true);
         if (k < 0) { RhinoApp.WriteLine("No material named " + name + "."); return Result.Failure; }
-        foreach (ObjRef r in refs)
+        foreach (RhinoObject o in objs)
         {
-            ObjectAttributes a = r.Object().Attributes.Duplicate();
+            ObjectAttributes a = o.Attributes.Duplicate();
             a.MaterialIndex = k;
             a.MaterialSource = ObjectMaterialSource.MaterialFromObject;
             a.ObjectColor = doc.Materials[k].DiffuseColor;
             a.ColorSource = ObjectColorSource.ColorFromObject;
-            doc.Objects.ModifyAttributes(r.ObjectId, a, false);
+            doc.Objects.ModifyAttributes(o.Id, a, false);
         }
         return Result.Success;
     }

@@ -7,7 +7,7 @@ namespace TalreRen;
 /// <summary>Spaces, model tools and reports, on the element model's data and prisms.</summary>
 public partial class CfPlugin
 {
-    // Path length (closed for slabs and spaces); plan area of slabs, spaces and roofs, face area (length × height) of the others; the prisms' volume.
+    // Path length (closed for slabs and spaces); plan area of slabs, spaces and roofs, else length × height; the prisms' volume.
     internal static (double Length, double Area, double Volume) Measure(RhinoDoc doc, RhinoObject o)
     {
         ObjectAttributes a = o.Attributes;
@@ -25,12 +25,8 @@ public partial class CfPlugin
         return ok;
     }
 
-    static Result SpaceCreate(RhinoDoc doc) => Draw(doc, "Space", 3, int.MaxValue, 0, (a, p) =>
-    {
-        bool ok = AskName(a, "Name", "Space");
-        RhinoApp.WriteLine(a.Name + ": area " + F(Math.Abs(Area2(p)) / 2));
-        return ok;
-    });
+    static Result SpaceCreate(RhinoDoc doc) => Draw(doc, "Space", 3, int.MaxValue, 0, (a, p) => AskName(a, "Name", "Space") && Tell(a.Name + ": area " + F(Math.Abs(Area2(p)) / 2)));
+    static bool Tell(string message) { RhinoApp.WriteLine(message); return true; }
 
     // The nearest edge moves outward, to the right of the anticlockwise polygon.
     static Result EdgeEdit(RhinoDoc doc)
@@ -158,7 +154,7 @@ public partial class CfPlugin
             elements.Add(E($"IFC{(kind == "Curtain" ? "CURTAINWALL" : kind.ToUpperInvariant())}('{Gid(o.Id)}',$,'{kind}',$,$,{place},{shape},$,${(kind == "Door" || kind == "Window" ? ",$,$,$,$" : "")})"));
         }
         E($"IFCRELCONTAINEDINSPATIALSTRUCTURE('{Gid(Guid.NewGuid())}',$,$,$,({string.Join(",", elements)}),{building})");
-        File.WriteAllText(path, "ISO-10303-21;\nHEADER;\nFILE_DESCRIPTION(('ViewDefinition [DesignTransferView]'),'2;1');\nFILE_NAME('','',(''),(''),'TalreRen','TalreRen','');\nFILE_SCHEMA(('IFC4'));\nENDSEC;\nDATA;\n" + b + "ENDSEC;\nEND-ISO-10303-21;\n");
+        File.WriteAllText(path, "ISO-10303-21;\nHEADER;\nFILE_DESCRIPTION((''),'2;1');\nFILE_NAME('','',(''),(''),'TalreRen','TalreRen','');\nFILE_SCHEMA(('IFC4'));\nENDSEC;\nDATA;\n" + b + "ENDSEC;\nEND-ISO-10303-21;\n");
         RhinoApp.WriteLine(elements.Count + " elements exported.");
         return Result.Success;
     }

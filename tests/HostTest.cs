@@ -11,19 +11,22 @@ public abstract class HostTest : IDisposable
     protected HostTest() { Environment.SetEnvironmentVariable("APPDATA", Dir); LicenseManager.ResetForTests(); }
     public void Dispose() => LicenseManager.ResetForTests();
 
-    // Runs each "CFXWallDraw|0,0|5000,0|": the command, then one answer per prompt ("" is Enter); Out and the result are the last one's.
+    // Runs each "CFXWallDraw|0,0|5000,0|": the command, then one answer per prompt ("" is Enter); Out is all they print, the result the last one's.
     protected Result Cmd(params string[] lines)
     {
         Result r = Result.Nothing;
         TextWriter old = Console.Out;
-        foreach (string[] parts in lines.Select(l => l.Split('|')))
+        var o = new StringWriter();
+        Console.SetOut(o);
+        try
         {
-            var o = new StringWriter();
-            Console.SetOut(o);
-            Console.SetIn(new StringReader(string.Join("\n", parts, 1, parts.Length - 1) + "\n"));
-            try { r = CfPlugin.Run(parts[0]); }
-            finally { Console.SetOut(old); Out = o.ToString(); }
+            foreach (string[] parts in lines.Select(l => l.Split('|')))
+            {
+                Console.SetIn(new StringReader(string.Join("\n", parts, 1, parts.Length - 1) + "\n"));
+                r = CfPlugin.Run(parts[0]);
+            }
         }
+        finally { Console.SetOut(old); Out = o.ToString(); }
         return r;
     }
     protected void Has(params string[] parts) { foreach (string p in parts) Assert.Contains(p, Out); }

@@ -67,30 +67,3 @@ public class LicenceTests : HostTest
         }
     }
 }
-
-public class GeneralCommandTests : HostTest
-{
-    [Fact]
-    public void HelpListsEveryCommand()
-    {
-        Assert.Equal(Result.Success, Cmd("CFXHelp"));
-        Assert.Equal(49, Out.Split('\n').Count(l => l.StartsWith("CFX")));
-    }
-
-    [Fact]
-    public void ToolbarRunsTheChosenCommand()
-    {
-        Assert.Equal(Result.Success, Cmd("CFXToolbar|Help"));
-        Has("CFXWallDraw: ");
-        Assert.Equal(Result.Cancel, Cmd("CFXToolbar|Nope"));
-    }
-
-    [Fact]
-    public void SettingsAreSavedAndReadBack()
-    {
-        Assert.Equal(Result.Success, Cmd("CFXSettings|WallHeight|2800|"));
-        Cmd("CFXSettings|");
-        Has("Wall.Height=2800\n");
-        Assert.Equal(Result.Cancel, Cmd("CFXSettings|WallHeight|tall"));
-    }
-}

@@ -23,10 +23,8 @@ public sealed class LicenseImportResult
     public bool Success { get; } public string Message { get; } public LicenseStatus Status { get; }
 }
 
-/// <summary>
-/// A licence is ASCII lines like the trial file: version, key_id, machine_code, issued_utc, then
-/// signature=Base64 of the RSA PKCS#1 SHA-256 signature of all the lines before it.
-/// </summary>
+/// <summary>A licence is ASCII lines like the trial file: version, key_id, machine_code, issued_utc, then
+/// signature=Base64 of the RSA PKCS#1 SHA-256 signature of all the lines before it.</summary>
 internal static class LicenseFile
 {
     private const string UtcFormat = "yyyy-MM-dd'T'HH:mm:ss'Z'";

@@ -246,12 +246,13 @@ public partial class CfPlugin
     {
         List<RhinoObject> objs = Pick("Pick elements", 0)?.Where(o => Kind(o.Attributes) != null && o.Attributes.LayerIndex != StdLayer(doc, Kind(o.Attributes))).ToList();
         if (objs == null) return Result.Cancel;
-        objs.ForEach(o => Change(doc, o, a => (a.LayerIndex = StdLayer(doc, Kind(a))) >= 0));
+        objs.ForEach(o => Change(doc, o, a => { a.LayerIndex = StdLayer(doc, Kind(a)); return true; }));
         RhinoApp.WriteLine(objs.Count + " elements moved to their standard layer.");
         return Result.Success;
     }
 
-    // Doors, windows and openings: inserts hosted by a wall, which is rebuilt in pieces around their holes.
+    // Doors, windows and openings are inserts hosted by a wall, which is rebuilt in pieces around their holes.
+
     // Distance along the wall from its start to the point's foot.
     static double Along(RhinoObject wall, Point3d at) { Point3d[] w = Path(wall.Attributes); return (at - w[0]) * Dir(w[0], w[1]); }
 

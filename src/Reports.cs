@@ -93,8 +93,8 @@ public partial class CfPlugin
         return Result.Success;
     }
 
-    // Each prism that the plane at the cut height crosses adds its outline there: a vertical prism its polygon, another
-    // (convex) prism the crossings of its edges ordered around their centre.
+    // Each prism that the cut plane crosses adds its outline: a vertical prism its polygon, another (convex) one
+    // the crossings of its edges ordered around their centre.
     static Result Section(RhinoDoc doc)
     {
         double z = 1000;

@@ -102,6 +102,8 @@ public class CommandTests : HostTest
         Assert.Equal(new[] { 18, 20 }, Doc.Objects.Select(o => CfPlugin.Prisms(Doc, o.Attributes, o.Id).Count));
         Cmd("CFXSlabDraw|0,0|0,4000|5000,4000|");
         Assert.Equal(new Point3d(5000, 4000, 0), CfPlugin.Path(Doc.Objects.Last().Attributes)[0]);
+        Cmd("CFXBeamDraw|0,0,3000|4000,0,3000", "CFXSection|2700");
+        Assert.True(((Curve)Doc.Objects.Last().Geometry).TryGetPolyline(out Polyline pl) && Math.Abs(pl.Length - 8400) < 1e-6);
     }
 
     [Fact]

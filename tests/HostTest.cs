@@ -11,7 +11,7 @@ public abstract class HostTest : IDisposable
     protected HostTest() { Environment.SetEnvironmentVariable("APPDATA", Dir); LicenseManager.ResetForTests(); }
     public void Dispose() => LicenseManager.ResetForTests();
 
-    // Runs each "CFXWallDraw|0,0|5000,0|": the command, then one answer per prompt ("" is Enter); Out is all they print, the result the last one's.
+    // Runs each "CFXWallDraw|0,0|5000,0|": a command and its answers ("" is Enter); Out is all they print.
     protected Result Cmd(params string[] lines)
     {
         Result r = Result.Nothing;

@@ -134,7 +134,7 @@ namespace Rhino.Input
 {
     public static class RhinoGet
     {
-        // The answer, or null after telling why it is not one; Enter is Nothing where acceptNothing, else a cancel, as is end of input.
+        // The parsed answer or null; Enter is Nothing where accepted, else a cancel, as is end of input.
         internal static T Ask<T>(string prompt, bool acceptNothing, Func<string, T> parse, ref Result r) where T : class
         {
             string s = RhinoApp.Ask(prompt);

@@ -48,9 +48,7 @@ public partial class CfPlugin
     static void Copy(RhinoDoc doc, RhinoObject o, Vector3d v, Guid host)
     {
         ObjectAttributes a = o.Attributes.Duplicate();
-        GeometryBase g = o.Geometry.Duplicate();
-        g.Translate(v);
-        if (Kind(a) == null) { doc.Objects.Add(g, a); return; }
+        if (Kind(a) == null) { GeometryBase g = o.Geometry.Duplicate(); g.Translate(v); doc.Objects.Add(g, a); return; }
         Point3d[] w = IsInsert(Kind(a)) ? Path(doc.Objects.Find(HostOf(a)).Attributes) : null;
         if (host != Guid.Empty) a.SetUserString("CFX.Host", host.ToString());
         else if (w != null) Set(a, "Offset", Get(a, "Offset") + v * Dir(w[0], w[1]));

@@ -14,27 +14,28 @@ public partial class CfPlugin
     };
     static readonly int[] LayerColors = { 0xFF0000, 0x808080, 0x404040, 0x8B4513, 0xA0A0A0, 0xB22222, 0x4682B4, 0xDAA520, 0x00BFFF, 0xCD853F, 0x87CEEB, 0xFFA500, 0x32CD32, 0xFF00FF, 0x00A000 };
 
-    static int Lang => Cfg.Load().TryGetValue("Layer.Chinese", out double v) && v == 1 ? 1 : 0;
+    static int Lang(Dictionary<string, double> s) => s.TryGetValue("Layer.Chinese", out double v) && v == 1 ? 1 : 0;
 
     /// <summary>Index of the kind's standard layer in the current language, created when missing.</summary>
-    internal static int StdLayer(RhinoDoc doc, string kind)
+    internal static int StdLayer(RhinoDoc doc, string kind, Dictionary<string, double> s = null)
     {
-        int i = Array.IndexOf(Kinds, kind), lang = Lang, k = doc.Layers.Find(LayerNames[lang][i], true);
+        int i = Array.IndexOf(Kinds, kind), lang = Lang(s ?? Cfg.Load()), k = doc.Layers.Find(LayerNames[lang][i], true);
         return k >= 0 ? k : doc.Layers.Add(new Layer { Name = LayerNames[lang][i], Color = Color.FromArgb(255, Color.FromArgb(LayerColors[i])) });
     }
 
     static Result LayerStd(RhinoDoc doc)
     {
         int before = doc.Layers.Count;
-        foreach (string kind in Kinds) StdLayer(doc, kind);
+        var s = Cfg.Load();
+        foreach (string kind in Kinds) StdLayer(doc, kind, s);
         RhinoApp.WriteLine((doc.Layers.Count - before) + " standard layers created.");
         return Result.Success;
     }
 
     static Result LayerLang(RhinoDoc doc)
     {
-        int from = Lang, n = 0;
         var s = Cfg.Load();
+        int from = Lang(s), n = 0;
         s["Layer.Chinese"] = 1 - from;
         Cfg.Save(s);
         for (int i = 0; i < Kinds.Length; i++)

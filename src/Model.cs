@@ -125,7 +125,7 @@ public partial class CfPlugin
         var s = Cfg.Load();
         a.SetUserString("CFX.Type", kind);
         SetPath(a, (kind == "Slab" || kind == "Space") && Area2(pts.ToList()) < 0 ? pts.Reverse() : pts);
-        a.LayerIndex = StdLayer(doc, kind);
+        a.LayerIndex = StdLayer(doc, kind, s);
         foreach (string p in Params(kind)) if (U(a, p) == null) Set(a, p, s[kind + "." + p]);
         Guid id = doc.Objects.Add(Build(doc, a, Guid.Empty), a);
         if (IsInsert(kind)) Save(doc, id, a);
